@@ -1,0 +1,11 @@
+namespace MELRIREL.ENUMS
+{
+    /// <summary>
+    /// Perso turns on both background loops' sync and authorization checks; Public skips them.
+    /// </summary>
+    public enum eModeConnexion
+    {
+        Public = 0,
+        Perso = 1
+    }
+}
