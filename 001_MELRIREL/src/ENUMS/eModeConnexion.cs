@@ -6,6 +6,8 @@ namespace MELRIREL.ENUMS
     public enum eModeConnexion
     {
         Public = 0,
-        Perso = 1
+        Perso = 1,
+        // The first-launch "Non": the shared tablet, started on ConnexionPage.
+        Connexion = 0
     }
 }

@@ -12,6 +12,7 @@ using MELRIREL.SERVICES;
 using MELRIREL.ENUMS;
 using static Xamarin.Essentials.Permissions;
 using Plugin.DeviceInfo;
+using MELRIREL.Dao;
 
 namespace MELRIREL.UTILS
 {
@@ -25,6 +26,16 @@ namespace MELRIREL.UTILS
         private static ServiceDao _serviceDao;
         private static ServiceSynchro _serviceSynchro;
         private static ServiceUtils _serviceUtils;
+
+        /// <summary>
+        /// The interim job types of eTypeEmploi.
+        /// </summary>
+        public enum TypeEmploiEnum
+        {
+            SERVICE = 6,
+            CONDUITE = 7,
+            RENFORT = 8
+        }
 
         public static string UrlWebService
         {

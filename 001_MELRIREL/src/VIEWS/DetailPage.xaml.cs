@@ -4,7 +4,6 @@ using MELRIREL.SERVICES;
 using MELRIREL.TABLES;
 using MELRIREL.UTILS;
 using MELRIREL.VIEWSMODELS;
-using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

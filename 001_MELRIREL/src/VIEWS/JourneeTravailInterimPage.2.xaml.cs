@@ -5,9 +5,12 @@ using Xamarin.Forms.Xaml;
 
 namespace MELRIREL.VIEWS
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class JourneeTravailInterimPage : ContentPage
     {
+        private Picker LstEmploi;
+        private Picker LstVehicule;
+        private StackLayout StTempConduiteMatin;
+
         /// <summary>
         /// Builds the page in code; bindings resolve against the BindingContext set elsewhere.
         /// </summary>

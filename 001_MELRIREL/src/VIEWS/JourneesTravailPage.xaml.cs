@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using MELRIREL.ENTITE;
-using MELRIREL.SERVICE;
 using MELRIREL.TABLES;
 using MELRIREL.UTILS;
 using MELRIREL.VIEWSMODELS;

@@ -4,7 +4,6 @@ using MELRIREL.VIEWSMODELS;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
 
 namespace MELRIREL.VIEWS

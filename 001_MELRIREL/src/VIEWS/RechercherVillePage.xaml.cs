@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 
 using MELRIREL.TABLES;
-using MELRIREL.HELPERS;
 using MELRIREL.VIEWSMODELS;
 
 namespace MELRIREL.VIEWS {

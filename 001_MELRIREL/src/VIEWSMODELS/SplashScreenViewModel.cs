@@ -3,7 +3,6 @@ using MELRIREL.TABLES;
 using MELRIREL.UTILS;
 using MELRIREL.VIEWS;
 using System;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 
 namespace MELRIREL.VIEWSMODELS
