@@ -7,18 +7,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
-using static MELRIREL.UTILS.Enumeration;
 
 namespace MELRIREL.Dao
 {
-    public class DaoDb
+    public class ServiceDao
     {
         private SQLite.SQLiteConnection db;
         /// <summary>
         /// The connection comes from the platform's ISQLiteDB service, which must be registered
-        /// before any DaoDb is created.
+        /// before any ServiceDao is created.
         /// </summary>
-        public DaoDb()
+        public ServiceDao()
         {
             db = DependencyService.Get<ISQLiteDB>().GetConnection();
         }
@@ -239,8 +238,7 @@ namespace MELRIREL.Dao
         }
 
         /// <summary>
-        /// Reads the stored authorisation flag. GetInfoPortable, by contrast, always reports
-        /// EstAutorise as true.
+        /// Reads the stored authorisation flag.
         /// </summary>
         public bool EstAuthorise()
         {
@@ -279,7 +277,7 @@ namespace MELRIREL.Dao
                         Email = inscriptionDB.Email,
                         Ctyp = inscriptionDB.Ctyp,
                         EstForfaitJour = inscriptionDB.EstForfaitJour,
-                        EstAutorise = true,
+                        EstAutorise = inscriptionDB.EstAutorise,
                         DateEmbauche = inscriptionDB.DateEmbauche,
                         Fonction = inscriptionDB.Fonction,
                         TempsPauseDejeuner = inscriptionDB.TempsPauseDejeuner
@@ -705,7 +703,7 @@ namespace MELRIREL.Dao
         {
             try
             {
-                var lst = db.Table<FichierDB>().Where(e => e.IdParent == panne.id).ToList();
+                var lst = db.Table<FichierDB>().Where(e => e.IdParent == panne.id && e.Source == 2).ToList();
 
                 foreach (var item in lst)
                 {
@@ -1001,7 +999,7 @@ namespace MELRIREL.Dao
         {
             try
             {
-                var lst = db.Table<FichierDB>().Where(e => e.IdParent == contactSocial.Id).ToList();
+                var lst = db.Table<FichierDB>().Where(e => e.IdParent == contactSocial.Id && e.Source == 1).ToList();
 
                 foreach (var item in lst)
                 {
@@ -2282,6 +2280,35 @@ namespace MELRIREL.Dao
                         Lien = li.Url
                     });
                 });
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// Marks as read and already reported the stored links the server lists as read by this
+        /// device. Other rows are left as they are, so a link read here and not yet sent stays
+        /// to send. A null list does nothing.
+        /// </summary>
+        public void GererLien(List<Lien> liensLu)
+        {
+            try
+            {
+                if (liensLu == null)
+                    return;
+
+                foreach (Lien li in liensLu)
+                {
+                    LienDB lienDB = GetLienDB(li.id);
+                    if (lienDB != null)
+                    {
+                        lienDB.EstLu = true;
+                        lienDB.Synchronise = true;
+                        UpdateLienDB(lienDB);
+                    }
+                }
             }
             catch (Exception ex)
             {
