@@ -68,7 +68,7 @@ namespace MELRIREL.VIEWSMODELS
             private set { _journeeTravail = value; }
         }
         public ObservableCollection<VilleDB> villes { get; private set; }
-        public ObservableCollection<TypeEmploiDB> typeemplois { get; private set; }
+        public ObservableCollection<TypeEmploiDB> typeemplois { get; protected set; }
 
         public bool EstVehiculeVisible
         {
@@ -411,7 +411,7 @@ namespace MELRIREL.VIEWSMODELS
         /// <summary>
         /// Charger journée de travail en cours
         /// </summary>
-        public void ChargerInfo()
+        public virtual void ChargerInfo()
         {
             // Any exception stops the remaining steps and is swallowed here. This includes the one
             // rethrown by GestionActivationZoneSaisieSelonDate, so in that case
@@ -587,7 +587,7 @@ namespace MELRIREL.VIEWSMODELS
             }
         }
 
-        private void ChargerTypeEmploi()
+        protected virtual void ChargerTypeEmploi()
         {
             try
             {
@@ -610,7 +610,7 @@ namespace MELRIREL.VIEWSMODELS
         /// <summary>
         /// Enregistrer l'ensemble des saisies
         /// </summary>
-        public void Enregistrer()
+        public virtual void Enregistrer()
         {
             try
             {
@@ -818,7 +818,7 @@ namespace MELRIREL.VIEWSMODELS
         /// Notifier changement valeur variable
         /// </summary>
         /// <param name="propertyName"></param>
-        private void OnPropertychanged([CallerMemberName] string propertyName = "")
+        protected void OnPropertychanged([CallerMemberName] string propertyName = "")
         {
             PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
@@ -877,7 +877,7 @@ namespace MELRIREL.VIEWSMODELS
         /// Gestion affichage zone conduite en fonction du type emploi
         /// NOTA: Les zones conduite apparaissent UNIQUEMENT pour les conducteurs de travaux
         /// </summary>
-        public void GestionAffichageZone()
+        public virtual void GestionAffichageZone()
         {
             // The driving and town zones show only for CONDUITE. With no job type selected, both
             // stay hidden.
@@ -963,7 +963,7 @@ namespace MELRIREL.VIEWSMODELS
         /// <summary>
         /// Calculer temps total de travail
         /// </summary>
-        public void CalculerTempsTotalTravail()
+        public virtual void CalculerTempsTotalTravail()
         { 
             try
             {
