@@ -244,6 +244,11 @@ namespace MELRIREL.Tests
         });
 
         /// <summary>
+        /// Taps the menu's tile with that number (its CommandParameter).
+        /// </summary>
+        public Task TaperTuile(int numero) => Taper(PageAffichee.Descendants().OfType<ImageButton>().First(b => (string)b.CommandParameter == numero.ToString()));
+
+        /// <summary>
         /// Taps the row of a list that shows the item.
         /// </summary>
         public Task TaperLigne(ListView liste, object item) => SurFil(() =>
