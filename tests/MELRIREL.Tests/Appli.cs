@@ -76,6 +76,9 @@ namespace MELRIREL.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dossier);
             Environment.SetEnvironmentVariable("MELRIREL_ID_PORTABLE", idPortable);
 
+            // What a new process of the app starts with.
+            Globals.IdTablette = null;
+            Globals.ModeConnexion = ENUMS.eModeConnexion.Public;
             Connectivity.NetworkAccess = NetworkAccess.Internet;
             FilePicker.Choix.Clear();
             ((MediaImplementation)CrossMedia.Current).ProchainePriseAnnulee = false;
@@ -110,8 +113,9 @@ namespace MELRIREL.Tests
         }
 
         /// <summary>
-        /// Starts the app as MainActivity does; waits for the page after the splash screen, and for
-        /// a registered phone, for the first pass of the background services.
+        /// Starts the app as MainActivity does; waits for the page after the splash screen, and for a
+        /// registered phone, for the first pass of the background services (configuration, days,
+        /// absence requests; authorisation).
         /// </summary>
         public async Task Lancer(bool inscrit)
         {
@@ -123,6 +127,21 @@ namespace MELRIREL.Tests
                 await Requete("GET /Mobile?mode=0");
                 // The app stores what the last answers hold.
                 await Task.Delay(500);
+            }
+        }
+
+        /// <summary>
+        /// The rows of a table of the app's database, 0 while the app has not created it.
+        /// </summary>
+        public int Compter<T>() where T : new()
+        {
+            try
+            {
+                return Base.Table<T>().Count();
+            }
+            catch (SQLiteException)
+            {
+                return 0;
             }
         }
 
