@@ -2273,12 +2273,14 @@ namespace MELRIREL.Dao
         {
             try
             {
+                // Only the address changes: the read flags of a stored link are kept.
                 liens.ForEach(li => {
-                    db.Update(new LienDB
+                    LienDB lienDB = GetLienDB(li.id);
+                    if (lienDB != null)
                     {
-                        Id = li.id,
-                        Lien = li.Url
-                    });
+                        lienDB.Lien = li.Url;
+                        db.Update(lienDB);
+                    }
                 });
             }
             catch (Exception ex)
