@@ -29,6 +29,7 @@ namespace Xamarin.Forms.Platform.Android
         // The alerts shown since the app was loaded.
         public static ConcurrentQueue<Alerte> Alertes { get; private set; } = new ConcurrentQueue<Alerte>();
 
+        // The page shown, once it has appeared.
         public static Page PageAffichee { get; private set; }
 
         internal static void Charger(Application app)
@@ -80,9 +81,9 @@ namespace Xamarin.Forms.Platform.Android
                 if (page == PageAffichee)
                     return;
                 PageAffichee?.SendDisappearing();
-                PageAffichee = page;
                 Console.WriteLine("[Écran] " + page.GetType().Name + " " + page.Title);
                 page.SendAppearing();
+                PageAffichee = page;
             });
         }
 

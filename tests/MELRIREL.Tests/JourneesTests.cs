@@ -73,7 +73,7 @@ namespace MELRIREL.Tests
             await ChargementDechargement(appli, "StpTempsSoir", 10, "LstUnit3", "Palette", 4, "Retour dépôt");
             await Enregistrer(appli);
 
-            JourneesTravailPage liste = await Ecran<JourneesTravailPage>(appli);
+            JourneesTravailPage liste = await appli.Page<JourneesTravailPage>();
             JourneeTravailDB j = appli.Base.Table<JourneeTravailDB>().Single();
             Assert.Equal((lundi, 3, IdDossier(appli, "ST00101"), 4, false), (j.Date, j.TypeEmploi, j.IdDossier, j.IdVille, j.EstSynchronise));
             Assert.Equal((H(7, 30), H(12, 30), H(13, 30), H(17), true), (j.DebutMatin, j.FinMatin, j.DebutAprem, j.FinAprem, j.PauseRepas));
@@ -101,7 +101,7 @@ namespace MELRIREL.Tests
             await Heure(appli, "Heure d'arrivée dans l'entreprise*", H(17));
             await Enregistrer(appli);
 
-            JourneesTravailPage liste = await Ecran<JourneesTravailPage>(appli);
+            JourneesTravailPage liste = await appli.Page<JourneesTravailPage>();
             JourneeTravailDB j = appli.Base.Table<JourneeTravailDB>().Single();
             Assert.Equal((JoursOuvres(appli)[0], 7, IdDossier(appli, "ST00103"), 5, false), (j.Date, j.TypeEmploi, j.IdDossier, j.IdVille, j.EstSynchronise));
             Assert.Equal((H(7), H(7, 30), H(7, 30), H(12, 30)), (j.DebutConduiteMatin, j.FinConduiteMatin, j.DebutMatin, j.FinMatin));
@@ -125,7 +125,7 @@ namespace MELRIREL.Tests
             await Heure(appli, "Fin dernier client*", H(16, 30));
             await appli.SurFil(() => Voisin<Entry>(appli.PageAffichee, "Fin dernier client*").Text = "Départ anticipé");
             await Enregistrer(appli);
-            await Ecran<JourneesTravailPage>(appli);
+            await appli.Page<JourneesTravailPage>();
             JourneeTravailDB j = appli.Base.Get<JourneeTravailDB>(saisie.Id);
             Assert.Equal((H(16, 30), "Départ anticipé", false, type, saisie.IdDossier, saisie.IdVille, saisie.TempsAdditionnelMatin, saisie.IdUniteChargementMatin),
                 (j.FinAprem, j.commentaireFinAprem, j.EstSynchronise, j.TypeEmploi, j.IdDossier, j.IdVille, j.TempsAdditionnelMatin, j.IdUniteChargementMatin));
@@ -273,7 +273,7 @@ namespace MELRIREL.Tests
 
             await appli.SurFil(() => Voisin<Entry>(appli.PageAffichee, "Début premier client*").Text = "Livraison matinale");
             await Enregistrer(appli);
-            await Ecran<JourneesTravailPage>(appli);
+            await appli.Page<JourneesTravailPage>();
             JourneeTravailDB j = appli.Base.Table<JourneeTravailDB>().Single();
             Assert.Equal((4, H(7), "Livraison matinale", H(17)), (j.TypeEmploi, j.DebutMatin, j.commentaireDebutMatin, j.FinAprem));
         }
@@ -388,23 +388,19 @@ namespace MELRIREL.Tests
         static async Task<JourneesTravailPage> OuvrirJournees(Appli appli)
         {
             await appli.TaperTuile(3);
-            return await Ecran<JourneesTravailPage>(appli);
+            return await appli.Page<JourneesTravailPage>();
         }
 
         static async Task<T> Nouvelle<T>(Appli appli) where T : Page
         {
             await OuvrirJournees(appli);
             await appli.Taper("Nouveau");
-            return await Ecran<T>(appli);
+            return await appli.Page<T>();
         }
 
-        static async Task<T> Ecran<T>(Appli appli) where T : Page => (T)await Ecran(appli, typeof(T));
-
-        /// <summary>The page shown, once it has appeared (its OnAppearing has run on the main thread).</summary>
         static async Task<Page> Ecran(Appli appli, Type type)
         {
             await Appli.Attendre(() => appli.PageAffichee?.GetType() == type, type.Name);
-            await appli.SurFil(() => { });
             return appli.PageAffichee;
         }
 

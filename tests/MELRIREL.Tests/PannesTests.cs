@@ -29,7 +29,7 @@ namespace MELRIREL.Tests
             appli.Repondre("Oui");
             await Rechercher(appli, "00012");
             Assert.Equal("Creer une panne pour: Engin Mini-pelle 5 t", (await appli.Alerte("Creer une panne")).Message);
-            DetailPage page = await Ecran<DetailPage>(appli);
+            DetailPage page = await appli.Page<DetailPage>();
             Assert.Equal("Engin Mini-pelle 5 t", page.Title);
 
             DateTime hier = DateTime.Today.AddDays(-1);
@@ -50,7 +50,7 @@ namespace MELRIREL.Tests
 
             await Sauvegarder(appli);
             await appli.Alerte("Votre remarque a été prise en compte");
-            await Ecran<MainPage>(appli);
+            await appli.Page<MainPage>();
 
             JsonObject recue = Pannes(appli).Single();
             Assert.Equal("ST00012", (string)recue["Dcod"]);
@@ -85,7 +85,7 @@ namespace MELRIREL.Tests
             await appli.Taper("Activer lecteur code barre");
             appli.Repondre("Oui");
             appli.Element<ZXingScannerView>("BarCode").RaiseScanResult(new ZXing.Result("ST00012", null, null, ZXing.BarcodeFormat.CODE_128));
-            DetailPage page = await Ecran<DetailPage>(appli);
+            DetailPage page = await appli.Page<DetailPage>();
             await appli.SurFil(() => page.Descendants().OfType<Picker>().Single().SelectedIndex = 2);
 
             await Sauvegarder(appli);
@@ -95,7 +95,7 @@ namespace MELRIREL.Tests
 
             await Ecrire(appli, "Godet fendu");
             await Sauvegarder(appli);
-            await Ecran<MainPage>(appli);
+            await appli.Page<MainPage>();
             JsonObject recue = Pannes(appli).Single();
             Assert.Equal(3, (int)recue["id"]);
             Assert.Equal("Godet fendu", (string)recue["Commentraire"]);
@@ -109,7 +109,7 @@ namespace MELRIREL.Tests
             appli.Repondre("Oui");
             await appli.Taper("Panne sur matériel sans N°TALTAVEX");
             Assert.Equal("Creer une panne pour: Divers Sans référence", (await appli.Alerte("Creer une panne")).Message);
-            DetailPage page = await Ecran<DetailPage>(appli);
+            DetailPage page = await appli.Page<DetailPage>();
             await appli.SurFil(() =>
             {
                 Assert.False(page.Descendants().OfType<Picker>().Single().IsVisible);
@@ -119,7 +119,7 @@ namespace MELRIREL.Tests
             Connectivity.NetworkAccess = NetworkAccess.None;
             await Sauvegarder(appli);
             Assert.Equal("Erreur: Pas de connexion internet", (await appli.Alerte("Erreur")).Message);
-            await Ecran<MainPage>(appli);
+            await appli.Page<MainPage>();
 
             Assert.Equal(0, appli.Requetes("POST /Panne"));
             PanneDB stockee = appli.Base.Table<PanneDB>().Single();
@@ -161,7 +161,7 @@ namespace MELRIREL.Tests
         {
             await using Appli appli = await Appli.Demarrer("TEL-0001");
             await appli.TaperTuile(6);
-            await Ecran<ContactSocialPage>(appli);
+            await appli.Page<ContactSocialPage>();
             await Ecrire(appli, "Demande d'acompte");
             await appli.Taper("Prendre une photo");
             FilePicker.Choix.Enqueue(new[] { Fichier("bulletin.pdf", 786432) });
@@ -178,7 +178,7 @@ namespace MELRIREL.Tests
             appli.Element<Label>(string.Format("Taille total {0:N2} Mo", 1.0));
 
             await Envoyer(appli);
-            await Ecran<MainPage>(appli);
+            await appli.Page<MainPage>();
             JsonObject recu = Messages(appli).Single();
             Assert.Equal("Demande d'acompte", (string)recu["Message"]);
             Assert.Equal(new[] { "bulletin.pdf", "arret.png" }, NomsFichiers(recu));
@@ -201,11 +201,11 @@ namespace MELRIREL.Tests
             Assert.Equal(new[] { "Premier", "Deuxième", "Troisième" }, messages.Select(m => m.Message));
 
             await appli.TaperLigne(liste, messages[0]);
-            await Ecran<ContactSocialPage>(appli);
+            await appli.Page<ContactSocialPage>();
             appli.Element<Label>("1 Piece(s) jointe(s)");
             await Ecrire(appli, "Premier, corrigé");
             await Envoyer(appli);
-            await Ecran<ContactsPage>(appli);
+            await appli.Page<ContactsPage>();
             await AttendreLignes<ContactSocialDB>(appli, 2);
             JsonObject recu = Messages(appli).Single();
             Assert.Equal("Premier, corrigé", (string)recu["Message"]);
@@ -261,10 +261,10 @@ namespace MELRIREL.Tests
 
             ListView messages = await OuvrirMessages(appli);
             await appli.TaperLigne(messages, (await Lignes<ContactSocialDB>(appli))[0]);
-            await Ecran<ContactSocialPage>(appli);
+            await appli.Page<ContactSocialPage>();
             await Ecrire(appli, "Premier, corrigé");
             await Envoyer(appli);
-            await Ecran<ContactsPage>(appli);
+            await appli.Page<ContactsPage>();
             await Retour(appli);
 
             ListView pannes = await OuvrirPannes(appli);
@@ -280,19 +280,11 @@ namespace MELRIREL.Tests
             Assert.Equal(new[] { "conges.pdf" }, NomsFichiers(Messages(appli).Last()));
         }
 
-        // The page shown, once it has appeared (Appli.Page returns as soon as it is current).
-        static async Task<T> Ecran<T>(Appli appli) where T : Page
-        {
-            T page = await appli.Page<T>();
-            await appli.SurFil(() => { });
-            return page;
-        }
-
         // MainPage tile 1.
         static async Task OuvrirRecherche(Appli appli)
         {
             await appli.TaperTuile(1);
-            await Ecran<RechercheMateriel>(appli);
+            await appli.Page<RechercheMateriel>();
         }
 
         // From the menu, RechercheMateriel's toolbar icon.
@@ -300,7 +292,7 @@ namespace MELRIREL.Tests
         {
             await OuvrirRecherche(appli);
             await appli.Taper(appli.PageAffichee.ToolbarItems.Single());
-            await Ecran<PannesPage>(appli);
+            await appli.Page<PannesPage>();
             return Liste(appli);
         }
 
@@ -308,9 +300,9 @@ namespace MELRIREL.Tests
         static async Task<ListView> OuvrirMessages(Appli appli)
         {
             await appli.TaperTuile(6);
-            await Ecran<ContactSocialPage>(appli);
+            await appli.Page<ContactSocialPage>();
             await appli.Taper(appli.PageAffichee.ToolbarItems.Single());
-            await Ecran<ContactsPage>(appli);
+            await appli.Page<ContactsPage>();
             return Liste(appli);
         }
 
@@ -340,17 +332,17 @@ namespace MELRIREL.Tests
             await OuvrirRecherche(appli);
             appli.Repondre("Oui");
             await Rechercher(appli, reference);
-            await Ecran<DetailPage>(appli);
+            await appli.Page<DetailPage>();
             await Ecrire(appli, "Panne " + reference);
             await appli.Taper("Prendre une photo");
             await Sauvegarder(appli);
-            await Ecran<MainPage>(appli);
+            await appli.Page<MainPage>();
         }
 
         static async Task EcrireMessage(Appli appli, string texte, params string[] fichiers)
         {
             await appli.TaperTuile(6);
-            await Ecran<ContactSocialPage>(appli);
+            await appli.Page<ContactSocialPage>();
             await Ecrire(appli, texte);
             foreach (string fichier in fichiers)
             {
@@ -358,7 +350,7 @@ namespace MELRIREL.Tests
                 await appli.Taper("Joindre un fichier");
             }
             await Envoyer(appli);
-            await Ecran<MainPage>(appli);
+            await appli.Page<MainPage>();
         }
 
         // Offline: reports on ST00012 and ST00025 (a photo each), messages "Premier" (mutuelle.pdf)
@@ -390,7 +382,7 @@ namespace MELRIREL.Tests
                 await await appli.SurFil(() => page.Navigation.PopAsync());
                 await Appli.Attendre(() => appli.PageAffichee != page, "la page précédente");
             }
-            await Ecran<MainPage>(appli);
+            await appli.Page<MainPage>();
         }
 
         static ListView Liste(Appli appli) => appli.PageAffichee.Descendants().OfType<ListView>().Single();
