@@ -13,9 +13,6 @@ namespace Xamarin.Forms.Platform.Android
     {
         public string Titre { get; set; }
         public string Message { get; set; }
-        public string Accepter { get; set; }
-        public string Annuler { get; set; }
-        public string Reponse { get; set; }
     }
 
     public static class Plateforme
@@ -91,7 +88,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (!Reponses.TryDequeue(out string reponse))
                 reponse = alerte.Accept ?? alerte.Cancel;
-            Alertes.Enqueue(new Alerte { Titre = alerte.Title, Message = alerte.Message, Accepter = alerte.Accept, Annuler = alerte.Cancel, Reponse = reponse });
+            Alertes.Enqueue(new Alerte { Titre = alerte.Title, Message = alerte.Message });
             Console.WriteLine("[Alerte] " + alerte.Title + " | " + alerte.Message + " | [" + alerte.Accept + "] [" + alerte.Cancel + "] -> " + reponse);
             bool accepte = alerte.Accept != null && reponse == alerte.Accept;
             Device.BeginInvokeOnMainThread(() => alerte.SetResult(accepte));

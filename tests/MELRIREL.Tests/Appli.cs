@@ -263,9 +263,11 @@ namespace MELRIREL.Tests
         });
 
         /// <summary>
-        /// Taps the menu's tile with that number (its CommandParameter).
+        /// The menu's tile with that number (its CommandParameter).
         /// </summary>
-        public Task TaperTuile(int numero) => Taper(PageAffichee.Descendants().OfType<ImageButton>().First(b => (string)b.CommandParameter == numero.ToString()));
+        public ImageButton Tuile(int numero) => PageAffichee.Descendants().OfType<ImageButton>().Single(b => (string)b.CommandParameter == numero.ToString());
+
+        public Task TaperTuile(int numero) => Taper(Tuile(numero));
 
         /// <summary>
         /// Taps the row of a list that shows the item.

@@ -142,7 +142,7 @@ namespace MELRIREL.Tests
             Assert.Equal("Bienvenue Claire", await appli.SurFil(() => appli.PageAffichee.Title));
             Assert.NotNull(await appli.SurFil(() => appli.Element<Label>(DateTime.Now.ToString("dddd d MMMM yyyy", new CultureInfo("fr-FR")))));
             // On a day rate, no hours tile; in Perso mode, the settings tile.
-            Assert.Equal((false, true), await appli.SurFil(() => (Tuile(appli, 3).IsVisible, Tuile(appli, 9).IsVisible)));
+            Assert.Equal((false, true), await appli.SurFil(() => (appli.Tuile(3).IsVisible, appli.Tuile(9).IsVisible)));
 
             await appli.TaperTuile(5);
 
@@ -198,6 +198,8 @@ namespace MELRIREL.Tests
             appli.Donnees.MarquerLiensLus("TEL-0003", new[] { 2 });
 
             await appli.Lancer(true);
+            // The loop stores the account, then the links the server lists.
+            await Appli.Attendre(() => appli.Base.Table<LienDB>().ToList().Any(l => l.EstLu), "les liens lus");
 
             Assert.True(appli.Base.Find<InscriptionPortableDB>("TEL-0003").EstAutorise);
             Assert.Equal(new[] { 2 }, appli.Base.Table<LienDB>().ToList().Where(l => l.EstLu && l.Synchronise).Select(l => l.Id));
@@ -270,9 +272,6 @@ namespace MELRIREL.Tests
             ((Element)appli.Popup ?? appli.PageAffichee).Descendants().OfType<Entry>().Single(e => e.Placeholder == placeholder);
 
         static Task Remplir(Appli appli, string placeholder, string texte) => appli.SurFil(() => Champ(appli, placeholder).Text = texte);
-
-        static ImageButton Tuile(Appli appli, int numero) =>
-            appli.PageAffichee.Descendants().OfType<ImageButton>().Single(b => (string)b.CommandParameter == numero.ToString());
 
         /// <summary>
         /// Taps the image button of the shown page that shows that image file.
