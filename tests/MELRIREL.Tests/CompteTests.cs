@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using MELRIREL.BACKGROUNDSERVICE;
 using MELRIREL.Droid;
 using MELRIREL.TABLES;
 using MELRIREL.VIEWS;
@@ -131,6 +132,37 @@ namespace MELRIREL.Tests
             Assert.Equal("Martin", await appli.SurFil(() => Champ(appli, "Nom").Text));
             // The authorisation loop now runs for this phone.
             await appli.Requete("GET /Mobile?mode=0&valeur=" + appli.IdPortable);
+        }
+
+        /// <summary>
+        /// A phone that holds one account recovers another: the server must move the found one
+        /// onto this phone's id, which keys every later call.
+        /// </summary>
+        [Fact]
+        public async Task RecupererMonCompte_SurUnPortableQuiEnAUn_LeServeurLeGardeSousLIdDeCePortable()
+        {
+            await using Appli appli = await Appli.Demarrer("TEL-0001");
+            await OuvrirMonCompte(appli);
+            await TaperImage(appli, "download.png");
+            await appli.AttendrePopup<RecuperationPortable>();
+            await Remplir(appli, "Téléphone", "0623456789");
+            await Remplir(appli, "Mot de passe", "Nuage7788");
+            await appli.Taper("CHERCHER");
+
+            await Appli.Attendre(() => appli.Popup == null, "la fermeture de la fenêtre");
+            Assert.Equal(1, appli.Requetes("PUT /Mobile"));
+            lock (appli.Donnees.Verrou)
+            {
+                Assert.False(appli.Donnees.Comptes.ContainsKey("TEL-0002"));
+                Assert.Equal("Bernard", (string)appli.Donnees.Comptes["TEL-0001"]["NomProprio"]);
+            }
+            // The next authorisation pass.
+            int passages = appli.Requetes("GET /Mobile?mode=0&valeur=TEL-0001");
+            BackgroundServicecsAuthorisation.Start();
+            await Appli.Attendre(() => appli.Requetes("GET /Mobile?mode=0&valeur=TEL-0001") > passages, "le passage");
+            await Task.Delay(500);
+            InscriptionPortableDB compte = appli.Base.Table<InscriptionPortableDB>().Single();
+            Assert.Equal(("TEL-0001", "Bernard", true, true), (compte.IdPortable, compte.NomUser, compte.EstInscrit, compte.EstAutorise));
         }
 
         [Fact]

@@ -80,8 +80,8 @@ namespace MELRIREL.VIEWS
                             if (!info.IdPortable.Equals(infoOld.IdPortable))
                             {
                                 updateInformationPortable = new UpdateInformationPortable();
-                                updateInformationPortable.Ancien = infoOld;
-                                updateInformationPortable.Nouveau = info;
+                                updateInformationPortable.Ancien = info;
+                                updateInformationPortable.Nouveau = infoOld;
                                 try
                                 {
                                     Globals.serviceSynchro.UpdatePortable(updateInformationPortable);
