@@ -1,5 +1,6 @@
 // Stand-in for ZXing.Net.Mobile.Forms (the camera's bar-code scanner), which no registry serves
-// here: only the members the app uses. There is no camera; RaiseScanResult delivers a scan.
+// here: only the members the app uses. There is no camera; RaiseScanResult delivers a scan
+// while the view scans and analyses.
 using Xamarin.Forms;
 using ZXing;
 
@@ -29,9 +30,11 @@ namespace ZXing.Net.Mobile.Forms
             set { SetValue(IsAnalyzingProperty, value); }
         }
 
+        /// <summary>The camera sees a code: a scanning, analysing view reports it.</summary>
         public void RaiseScanResult(Result result)
         {
-            OnScanResult?.Invoke(result);
+            if (IsScanning && IsAnalyzing)
+                OnScanResult?.Invoke(result);
         }
     }
 

@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using MELRIREL.BACKGROUNDSERVICE;
 using MELRIREL.Droid;
@@ -180,6 +183,9 @@ namespace MELRIREL.Tests
 
             LienDB livret = appli.Base.Find<LienDB>(2);
             Assert.Equal((true, false), (livret.EstLu, livret.Synchronise));
+            // The company adds a document, after the ones already stored.
+            lock (appli.Donnees.Verrou)
+                ((JsonArray)appli.Donnees.Configuration["Liens"]).Add(new JsonObject { ["id"] = 5, ["Url"] = "https://documents.example/5" });
             // Back in the app after a while: the background service runs again.
             int passages = appli.Requetes("GET /DemandeAbsence");
             await appli.SurFil(() => { Application.Current.SendSleep(); Application.Current.SendResume(); });
@@ -189,6 +195,7 @@ namespace MELRIREL.Tests
             // Sent, and still read after the configuration reload that follows in the same pass.
             livret = appli.Base.Find<LienDB>(2);
             Assert.Equal((true, true), (livret.EstLu, livret.Synchronise));
+            Assert.Equal("https://documents.example/5", appli.Base.Find<LienDB>(5).Lien);
         }
 
         [Fact]
@@ -240,6 +247,44 @@ namespace MELRIREL.Tests
         }
 
         /// <summary>
+        /// The phone's record cannot be read during a pass (the request fails on its way): the
+        /// pass is skipped and the registration stays as it was.
+        /// </summary>
+        [Fact]
+        public async Task Autorisation_ErreurReseauSurLaFicheDuPortable_GardeLInscription()
+        {
+            await using Appli appli = await Appli.Demarrer("TEL-0001");
+            HttpClient.DefaultProxy = new ProxySauf(new Uri(appli.UrlServeur), "/Mobile");
+            int controles = appli.Requetes("GET /ControleAccess");
+            BackgroundServicecsAuthorisation.Start();
+            await Appli.Attendre(() => appli.Requetes("GET /ControleAccess") > controles, "le passage");
+            await Task.Delay(500);
+            InscriptionPortableDB compte = appli.Base.Table<InscriptionPortableDB>().Single();
+            Assert.Equal(("TEL-0001", true), (compte.IdPortable, compte.EstInscrit));
+        }
+
+        /// <summary>
+        /// Sends the requests for one path to a closed port, the others to the server.
+        /// </summary>
+        sealed class ProxySauf : IWebProxy
+        {
+            readonly Uri serveur;
+            readonly string chemin;
+
+            public ProxySauf(Uri serveur, string chemin)
+            {
+                this.serveur = serveur;
+                this.chemin = chemin;
+            }
+
+            public ICredentials Credentials { get; set; }
+
+            public Uri GetProxy(Uri destination) => destination.AbsolutePath == chemin ? new Uri("http://127.0.0.1:1") : serveur;
+
+            public bool IsBypassed(Uri host) => false;
+        }
+
+        /// <summary>
         /// The loop's refusal ends the process: the start program runs in a child process, on this
         /// test's server and data folder.
         /// </summary>
@@ -267,7 +312,7 @@ namespace MELRIREL.Tests
         /// <summary>
         /// A shared tablet (Public mode) at its login page.
         /// </summary>
-        static async Task<Appli> DemarrerTablette()
+        internal static async Task<Appli> DemarrerTablette()
         {
             Appli appli = new Appli();
             await appli.Preparer("tablette-test", false);
@@ -278,7 +323,7 @@ namespace MELRIREL.Tests
             return appli;
         }
 
-        static async Task SeConnecter(Appli appli, string telephone, string motDePasse)
+        internal static async Task SeConnecter(Appli appli, string telephone, string motDePasse)
         {
             await Remplir(appli, "Numéro de téléphone", telephone);
             await Remplir(appli, "Mode de passe", motDePasse);

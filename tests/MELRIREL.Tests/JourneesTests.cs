@@ -94,6 +94,9 @@ namespace MELRIREL.Tests
             await ChoisirVille(appli, "vinc", "Vincennes (94300)");
             await Basculer(appli, "J’ai travaillé le matin", true);
             await Heure(appli, "Heure de départ de l'entreprise*", H(7));
+            // The start of the morning moves the end of the drive, and its total.
+            await Heure(appli, "Début premier client*", H(7, 45));
+            Assert.Equal(H(0, 45), ((Grid)Voisin<TimePicker>(page, "conduites").Parent).Children.OfType<TimePicker>().Last().Time);
             await Heure(appli, "Heure d'arrivée 1er client*", H(7, 30));
             await Basculer(appli, "De 12h30 à 13h30", true);
             await Basculer(appli, "J’ai travaillé l’après-midi", true);
@@ -108,6 +111,20 @@ namespace MELRIREL.Tests
             Assert.Equal((H(13, 30), H(16, 30), H(16, 30), H(17)), (j.DebutAprem, j.FinAprem, j.DebutConduiteSoir, j.FinConduiteSoir));
             Assert.Equal("1 jour(s) à synchroniser", Libelle(liste, 0, "jour(s) à synchroniser"));
             Assert.Equal(0, appli.Requetes("POST /Journee"));
+        }
+
+        [Fact]
+        public async Task SaisirUneJournee_TypeDeSalarieInconnu_AlerteSurLaListe()
+        {
+            await using Appli appli = await Appli.Demarrer("TEL-0002");
+            InscriptionPortableDB compte = appli.Base.Table<InscriptionPortableDB>().Single();
+            compte.Ctyp = "Stagiaire";
+            appli.Base.Update(compte);
+
+            await OuvrirJournees(appli);
+            await appli.Taper("Nouveau");
+            await appli.Alerte("Type salarié non-trouvé, contacter l'entreprise");
+            Assert.IsType<JourneesTravailPage>(appli.PageAffichee);
         }
 
         [Theory]

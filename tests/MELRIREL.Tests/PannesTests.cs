@@ -10,6 +10,7 @@ using MELRIREL.VIEWS;
 using Plugin.Media;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using ZXing.Net.Mobile.Forms;
 
@@ -83,8 +84,15 @@ namespace MELRIREL.Tests
             await using Appli appli = await Appli.Demarrer("TEL-0001");
             await OuvrirRecherche(appli);
             await appli.Taper("Activer lecteur code barre");
-            appli.Repondre("Oui");
-            appli.Element<ZXingScannerView>("BarCode").RaiseScanResult(new ZXing.Result("ST00012", null, null, ZXing.BarcodeFormat.CODE_128));
+            ZXingScannerView scanner = appli.Element<ZXingScannerView>("BarCode");
+            ZXing.Result Code(string texte) => new ZXing.Result(texte, null, null, ZXing.BarcodeFormat.CODE_128);
+            appli.Repondre("Non", "Oui");
+            scanner.RaiseScanResult(Code("ST00025"));
+            await appli.Alerte("Creer une panne");
+            await Appli.Attendre(() => scanner.IsAnalyzing, "le scanner prêt");
+            // The code stays in front of the camera: one lookup.
+            scanner.RaiseScanResult(Code("ST00012"));
+            scanner.RaiseScanResult(Code("ST00012"));
             DetailPage page = await appli.Page<DetailPage>();
             await appli.SurFil(() => page.Descendants().OfType<Picker>().Single().SelectedIndex = 2);
 
@@ -99,6 +107,27 @@ namespace MELRIREL.Tests
             JsonObject recue = Pannes(appli).Single();
             Assert.Equal(3, (int)recue["id"]);
             Assert.Equal("Godet fendu", (string)recue["Commentraire"]);
+            Assert.Equal(2, Plateforme.Alertes.Count(a => a.Message.StartsWith("Creer une panne")));
+        }
+
+        [Fact]
+        public async Task SignalerUnePanne_SurTablette_EnvoieEtRevientALaConnexion()
+        {
+            await using Appli appli = await CompteTests.DemarrerTablette();
+            await CompteTests.SeConnecter(appli, "0612345678", "Soleil2024");
+            await appli.Page<MainPage>();
+            await OuvrirRecherche(appli);
+            appli.Repondre("Oui");
+            await Rechercher(appli, "00012");
+            await appli.Page<DetailPage>();
+            await Ecrire(appli, "Flexible percé");
+
+            await Sauvegarder(appli);
+            await appli.Alerte("Votre remarque a été prise en compte");
+            await appli.Page<ConnexionPage>();
+            Assert.Equal(new[] { typeof(SplashScreen), typeof(ConnexionPage) },
+                await appli.SurFil(() => appli.PageAffichee.Navigation.NavigationStack.Select(p => p.GetType()).ToArray()));
+            Assert.Equal("Flexible percé", (string)Pannes(appli).Single()["Commentraire"]);
         }
 
         [Fact]

@@ -12,15 +12,17 @@ namespace MELRIREL.BACKGROUNDSERVICE
     public class BackgroundService
     {
         private static bool isRunning;
+        private static int boucle;
 
         /// <summary>
-        /// Calling Start twice while running launches a second loop, since nothing checks isRunning
-        /// first.
+        /// Each Start numbers its loop; a loop started before ends at its next pass, so a second
+        /// Start, or a Stop then Start during the wait, leaves one loop running.
         /// </summary>
         public static void Start()
         {
             isRunning = true;
-            Task.Run(BackgroundTask);
+            int numero = ++boucle;
+            Task.Run(() => BackgroundTask(numero));
         }
 
         public static void Stop()
@@ -30,9 +32,9 @@ namespace MELRIREL.BACKGROUNDSERVICE
             isRunning = false;
         }
 
-        private static async Task BackgroundTask()
+        private static async Task BackgroundTask(int numero)
         {
-            while (isRunning)
+            while (isRunning && numero == boucle)
             {
 
                 //Récupérer les liens internets 

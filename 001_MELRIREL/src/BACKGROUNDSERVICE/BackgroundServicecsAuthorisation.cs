@@ -15,13 +15,15 @@ namespace MELRIREL.BACKGROUNDSERVICE
     public class BackgroundServicecsAuthorisation
     {
         private static bool isRunning;
+        private static int boucle;
 
         public static void Start()
         {
             isRunning = true;
-            // As with the other service, a second Start while running adds a second concurrent
-            // loop.
-            Task.Run(BackgroundTask);
+            // As with the other service, each Start numbers its loop, and a loop started before
+            // ends at its next pass.
+            int numero = ++boucle;
+            Task.Run(() => BackgroundTask(numero));
         }
 
         public static void Stop()
@@ -29,9 +31,9 @@ namespace MELRIREL.BACKGROUNDSERVICE
             isRunning = false;
         }
 
-        private static async Task BackgroundTask()
+        private static async Task BackgroundTask(int numero)
         {
-            while (isRunning)
+            while (isRunning && numero == boucle)
             {
                 //Vérifier si le smartphone est autorisé
                 if (Globals.ModeConnexion == eModeConnexion.Perso)
@@ -41,15 +43,15 @@ namespace MELRIREL.BACKGROUNDSERVICE
                     {
                         //Informations du portables 
                         InfoPortable infoPortable = Globals.GetInfoPortable();
-                        // This stays null if the InformationPortable call throws, which sends the
-                        // flow to the branch for a phone unknown on the web side.
+                        // This stays null when the web side does not know the phone; if the
+                        // InformationPortable call throws, the check for this pass is skipped.
                         InfoPortable infoPortableWS = null;
 
                         //Récupération des information du portable 
                         
                         bool retour = false;
-                        // If EstAuhorise throws, the whole check for this pass is skipped and the
-                        // loop waits two minutes.
+                        // If EstAuhorise or InformationPortable throws, the whole check for this
+                        // pass is skipped and the loop waits two minutes.
                         try
                         {
                             //Retour Authorisation 
@@ -62,7 +64,7 @@ namespace MELRIREL.BACKGROUNDSERVICE
                                 // up by Globals.IdTablette.
                                 infoPortableWS = Globals.serviceSynchro.InformationPortable(0, Globals.IdTablette);
                             }
-                            catch (Exception e) { }
+                            catch (Exception e) { throw e; }
 
                             //Si le portable existe dans la base de donnée
                             if (infoPortableWS != null)
@@ -194,8 +196,6 @@ namespace MELRIREL.BACKGROUNDSERVICE
                                     // refused one is left unchanged.
                                     if (infoPortable.EstAutorise)
                                     {
-                                        // TempsPauseDejeuner is not set here, so this record takes
-                                        // the type's default for that field.
                                         InscriptionPortableDB inscription = new InscriptionPortableDB
                                         {
                                             IdPortable = infoPortable.IdPortable,
@@ -209,8 +209,8 @@ namespace MELRIREL.BACKGROUNDSERVICE
                                             EstForfaitJour = infoPortable.EstForfaitJour,
                                             EstAutorise = infoPortable.EstAutorise,
                                             DateEmbauche = infoPortable.DateEmbauche,
-                                            Fonction = infoPortable.Fonction
-
+                                            Fonction = infoPortable.Fonction,
+                                            TempsPauseDejeuner = infoPortable.TempsPauseDejeuner
                                         };
                                         try
                                         {

@@ -373,13 +373,13 @@ namespace MELRIREL.Dao
                     db.CreateTable<TypeSalarieDB>();
                 }
 
-                if (TableExist("CalendrierJournerTravailDB"))
+                if (TableExist("CalendrierJourneeTravailDB"))
                 {
                     db.DropTable<CalendrierJourneeTravailDB>();
                     db.CreateTable<CalendrierJourneeTravailDB>();
                 }
 
-                if (!TableExist("JoursExluDB"))
+                if (TableExist("JoursExluDB"))
                 {
                     db.DropTable<JoursExluDB>();
                     db.CreateTable<JoursExluDB>();
@@ -2255,12 +2255,13 @@ namespace MELRIREL.Dao
             try
             {
                 // Links keep the server id as their Id. Update relies on it to find the same row
-                // again.
+                // again. Only links not yet stored are inserted.
                 liens.ForEach(li => {
-                    db.Insert(new LienDB {
-                        Id = li.id,
-                        Lien = li.Url
-                    });
+                    if (GetLienDB(li.id) == null)
+                        db.Insert(new LienDB {
+                            Id = li.id,
+                            Lien = li.Url
+                        });
                 });
             }
             catch (Exception ex)

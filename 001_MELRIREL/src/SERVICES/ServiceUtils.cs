@@ -68,7 +68,7 @@ namespace MELRIREL.SERVICES
 
         /// <summary>
         /// Loads worked days, absences and excluded days from the server; any failure in this block
-        /// is swallowed, so the caller sees no error and later steps may be skipped.
+        /// goes to the caller, and the later steps are skipped.
         /// </summary>
         public void RecupererJourneeSollo()
         {
@@ -88,9 +88,9 @@ namespace MELRIREL.SERVICES
                     Globals.serviceDao.InsererJourneesExcluesDeSollo(joursExclues);
 
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-
+                    throw e;
                 }
             }
             catch (Exception e)

@@ -3,13 +3,10 @@ using SQLite;
 
 namespace MELRIREL.TABLES
 {
-    /// <summary>
-    /// The key property is private, which SQLite-net does not map by default.
-    /// </summary>
     public class ChantierDB
     {
         [PrimaryKey, AutoIncrement]
-        private int Id { get; set; }
+        public int Id { get; set; }
 
         public int IdVille { get; set; }
 

@@ -15,14 +15,14 @@ namespace MELRIREL.UTILS
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The cast throws unless the bound value is a boxed int. A null city from the DAO is
-            // not caught here.
+            // The cast throws unless the bound value is a boxed int. A city the DAO does not find
+            // gives "Inconnue".
             int Val = (int)value;
             string _localisation = "Inconnue";
             if (Val > 0)
             {
                 VilleDB ville = Globals.serviceDao.GetVille(Val);
-                if(!string.IsNullOrEmpty(ville.Localisation))
+                if(!string.IsNullOrEmpty(ville?.Localisation))
                 {
                     if (ville.Localisation.Trim().ToUpper().Equals("O"))
                     {

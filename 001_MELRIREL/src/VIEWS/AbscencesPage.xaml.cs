@@ -2,6 +2,7 @@ using MELRIREL.TABLES;
 using MELRIREL.UTILS;
 using MELRIREL.VIEWSMODELS;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -33,9 +34,9 @@ namespace MELRIREL.VIEWS
                 catch (Exception ex)
                 {
                 }
-                // Returning true keeps the timer firing every five minutes for as long as the app
-                // runs, whether or not this page is visible.
-                return true; // True = Repeat again, False = Stop the timer
+                // The timer fires every five minutes while this page is in the navigation stack,
+                // and stops once it has left it.
+                return Navigation.NavigationStack.Contains(this); // True = Repeat again, False = Stop the timer
             });
         }
 
@@ -133,10 +134,10 @@ namespace MELRIREL.VIEWS
         }
 
         /// <summary>
-        /// Shared by both tabs' lists; EndRefresh is skipped when Rafraichir throws, because the
-        /// catch swallows the error.
+        /// Shared by both tabs' lists; when Rafraichir throws, the catch ends the refresh and
+        /// shows the error.
         /// </summary>
-        private void ListView_Refreshing(object sender, EventArgs e)
+        private async void ListView_Refreshing(object sender, EventArgs e)
         {
             try
             {
@@ -146,6 +147,8 @@ namespace MELRIREL.VIEWS
             }
             catch (Exception ex)
             {
+                ((ListView)sender).EndRefresh();
+                await DisplayAlert("MELRIREL", ex.Message, "Ok");
             }
         }
 

@@ -28,8 +28,15 @@ namespace MELRIREL.VIEWS
 
         async void Photo_Clicked(object sender, EventArgs e)
         {
-            contactSocialViewModel.PrendrePhoto();
-            BindingContext = contactSocialViewModel;
+            try
+            {
+                await contactSocialViewModel.PrendrePhoto();
+                BindingContext = contactSocialViewModel;
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
+            }
         }
 
         void Button_Clicked_1(object sender, EventArgs e)
@@ -109,25 +116,27 @@ namespace MELRIREL.VIEWS
             Navigation.PushAsync(new ContactsPage());
         }
 
-        void SelectionnerFichier_Clicked(object sender, EventArgs e)
+        async void SelectionnerFichier_Clicked(object sender, EventArgs e)
         {
             try
             {
-                contactSocialViewModel.SelectionnerFichier(false);
+                await contactSocialViewModel.SelectionnerFichier(false);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
             }
         }
 
-        void SelectionnerFichierGallerie_Clicked(object sender, EventArgs e)
+        async void SelectionnerFichierGallerie_Clicked(object sender, EventArgs e)
         {
             try
             {
-                contactSocialViewModel.SelectionnerFichierGallerie(false);
+                await contactSocialViewModel.SelectionnerFichierGallerie(false);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
             }
         }
     }

@@ -57,12 +57,13 @@ namespace MELRIREL.VIEWS {
                         await Application.Current.MainPage.Navigation.PopAsync();
                     } else {
                         // Needs at least five pages on the stack. The page just below this one is
-                        // removed first. Index 3 is removed before index 2 so that the first
-                        // removal does not shift the second. A failure here reaches the outer
-                        // catch after the report is already saved.
+                        // removed first, then index 2 before index 1 so that the first removal
+                        // does not shift the second: [A, B, C, D, this] becomes [A, this], and the
+                        // login page removes this one when it appears. A failure here reaches the
+                        // outer catch after the report is already saved.
                         Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
-                        Navigation.RemovePage(Navigation.NavigationStack[3]);
                         Navigation.RemovePage(Navigation.NavigationStack[2]);
+                        Navigation.RemovePage(Navigation.NavigationStack[1]);
                         await Navigation.PushAsync(new ConnexionPage());
                     }
                 } catch (Exception ex) {
@@ -86,16 +87,18 @@ namespace MELRIREL.VIEWS {
             }
 
         }
-        void Photo_Clicked(System.Object sender, System.EventArgs e) {
+        async void Photo_Clicked(System.Object sender, System.EventArgs e) {
             try {
-                detailViewModel.PrendrePhoto();
+                await detailViewModel.PrendrePhoto();
             } catch (Exception ex) {
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
             }
         }
-        void SelectionnerFichierGallerie_Clicked(System.Object sender, System.EventArgs e) {
+        async void SelectionnerFichierGallerie_Clicked(System.Object sender, System.EventArgs e) {
             try {
-                detailViewModel.SelectionnerFichierGallerie(false);
+                await detailViewModel.SelectionnerFichierGallerie(false);
             } catch (Exception ex) {
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
             }
         }
         async void MenuItem_Clicked(System.Object sender, System.EventArgs e) {

@@ -258,6 +258,7 @@ namespace MELRIREL.VIEWS
         {
             // The reverse link: the end of the morning drive follows the start of the morning.
             journeeTravailInterimViewModel.HeureFinConduiteMatin = journeeTravailInterimViewModel.HeureDebutMatin;
+            journeeTravailInterimViewModel.CalculerTempsTotalConduite();
             journeeTravailInterimViewModel.CalculerTempsTotalTravail();
         }
 

@@ -39,10 +39,10 @@ namespace MELRIREL.VIEWS
         }
 
         /// <summary>
-        /// A failing view model constructor is swallowed, leaving the previous BindingContext (or
-        /// none) in place.
+        /// A failing view model constructor is shown in an alert, leaving the previous
+        /// BindingContext (or none) in place.
         /// </summary>
-        private void Init()
+        private async void Init()
         {
             try
             {
@@ -50,8 +50,9 @@ namespace MELRIREL.VIEWS
                 this.BindingContext = viewModel;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("MELRIREL", ex.Message, "Ok");
             }
         }
 
@@ -211,21 +212,28 @@ namespace MELRIREL.VIEWS
         }
 
         /// <summary>
-        /// async void: an unknown Ctyp throws outside the callers' try blocks, so their catch never
-        /// sees it.
+        /// async void: the callers' try blocks never see what it throws, so an unknown Ctyp is
+        /// shown here.
         /// </summary>
         private async void AfficherEcran(InfoPortable infoPortable, JourneeTravailDB jrnee)
         {
-            switch (infoPortable.Ctyp.Trim().ToUpper())
+            try
             {
-                case "TEAM MELRIREL":
-                    await Navigation.PushAsync(new JourneeTravailPage(jrnee));
-                    break;
-                case "INTERIM":
-                        await Navigation.PushAsync(new JourneeTravailInterimPage(jrnee));
-                    break;
-                default:
-                    throw new Exception("Type salarié non-trouvé, contacter l'entreprise");
+                switch (infoPortable.Ctyp.Trim().ToUpper())
+                {
+                    case "TEAM MELRIREL":
+                        await Navigation.PushAsync(new JourneeTravailPage(jrnee));
+                        break;
+                    case "INTERIM":
+                            await Navigation.PushAsync(new JourneeTravailInterimPage(jrnee));
+                        break;
+                    default:
+                        throw new Exception("Type salarié non-trouvé, contacter l'entreprise");
+                }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("MELRIREL", ex.Message, "Ok");
             }
         }
 
@@ -256,7 +264,7 @@ namespace MELRIREL.VIEWS
 
         }
 
-        private void ListView_Refreshing(object sender, EventArgs e)
+        private async void ListView_Refreshing(object sender, EventArgs e)
         {
             ListView lstView = (ListView)sender;
             try
@@ -268,7 +276,7 @@ namespace MELRIREL.VIEWS
             }
             catch (Exception ex)
             {
-               
+                await DisplayAlert("MELRIREL", ex.Message, "Ok");
             }
             finally
             {
@@ -285,7 +293,8 @@ namespace MELRIREL.VIEWS
             InfoPortable infoPortable = null;
             JourneeTravailDB journeeTravail = (JourneeTravailDB)e.Item;
             infoPortable = Globals.GetInfoPortable();
-            AfficherEcran(infoPortable, journeeTravail);
+            if (infoPortable != null)
+                AfficherEcran(infoPortable, journeeTravail);
 
         }
 
@@ -306,7 +315,8 @@ namespace MELRIREL.VIEWS
             MenuItem item = ((MenuItem)sender);
             JourneeTravailDB journeeTravail = item.CommandParameter as JourneeTravailDB;
             infoPortable = Globals.GetInfoPortable();
-            AfficherEcran(infoPortable, journeeTravail);
+            if (infoPortable != null)
+                AfficherEcran(infoPortable, journeeTravail);
         }
 
         /// <summary>
@@ -336,7 +346,7 @@ namespace MELRIREL.VIEWS
                 }
                 catch (Exception ex)
                 {
-
+                    await DisplayAlert("MELRIREL", ex.Message, "Ok");
                 }
             }
         }

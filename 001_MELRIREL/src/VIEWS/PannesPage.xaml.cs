@@ -100,19 +100,19 @@ namespace MELRIREL.VIEWS
         }
 
         /// <summary>
-        /// If the view model constructor throws, the field and BindingContext keep their previous
-        /// values, which are null on the first load.
+        /// If the view model constructor throws, the error is shown and the field and
+        /// BindingContext keep their previous values, which are null on the first load.
         /// </summary>
-        private void Chargement()
+        private async void Chargement()
         {
             try
             {
                 pannesViewModel = new PannesViewModel();             
                 BindingContext = pannesViewModel;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
             }
         }
     }

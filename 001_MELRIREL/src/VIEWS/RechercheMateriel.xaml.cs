@@ -2,6 +2,7 @@ using ZXing;
 using MELRIREL.TABLES;
 using MELRIREL.VIEWSMODELS;
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
@@ -20,6 +21,8 @@ namespace MELRIREL.VIEWS
         }
         protected override void OnAppearing()
         {
+            // Back from a breakdown report, the shown scanner analyses again.
+            BarCode.IsAnalyzing = BarCode.IsVisible;
             base.OnAppearing();
          }
 
@@ -50,6 +53,9 @@ namespace MELRIREL.VIEWS
             {
                 await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
             }
+            // A scan stopped the analysing; it starts again while this page is still shown.
+            if (Navigation.NavigationStack.LastOrDefault() == this)
+                BarCode.IsAnalyzing = BarCode.IsVisible;
         }
 
         private void SearchBar_SearchButtonPressed(object sender, EventArgs e)
@@ -61,7 +67,9 @@ namespace MELRIREL.VIEWS
         private void ZXingScannerView_OnScanResult(ZXing.Result result)
         {
             // ZXing raises OnScanResult off the UI thread, and Rechercher shows alerts and pushes
-            // pages, so it must be marshalled to the main thread.
+            // pages, so it must be marshalled to the main thread. Analysing stops at the first
+            // read, so a code left in front of the camera is looked up once.
+            BarCode.IsAnalyzing = false;
             Device.BeginInvokeOnMainThread(() => Rechercher(result.Text));
         }
 

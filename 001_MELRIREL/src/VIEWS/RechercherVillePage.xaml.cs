@@ -35,12 +35,14 @@ namespace MELRIREL.VIEWS {
             BindingContext = this.villesearchViewModel;
         }
 
-        void SearchBar_TextChanged(object sender, TextChangedEventArgs e) {
+        async void SearchBar_TextChanged(object sender, TextChangedEventArgs e) {
             try {
                 //REMPLIR LA LISTE DES VILLES TROUVER 
                 this.villesearchViewModel.RechercherVille(e.NewTextValue);
                 BindingContext = this.villesearchViewModel;
-            } catch (Exception) { }
+            } catch (Exception ex) {
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
+            }
         }
 
         async void ListView_ItemTapped(object sender, ItemTappedEventArgs e) {

@@ -104,7 +104,7 @@ namespace MELRIREL.VIEWS
                                 updateInformationPortable = new UpdateInformationPortable();
                                 updateInformationPortable.Ancien = info;
                                 var infoN = new InfoPortable
-                                { IdPortable = Globals.IdTablette, NomProprio = info.IdPortable, PrenomProprio = info.IdPortable, MotPassePortable = info.MotPassePortable, Email = info.Email, TelProprio = info.IdPortable, Ctyp = info.Ctyp, EstAutorise = info.EstAutorise, Fonction = info.Fonction };
+                                { IdPortable = Globals.IdTablette, NomProprio = info.NomProprio, PrenomProprio = info.PrenomProprio, MotPassePortable = info.MotPassePortable, Email = info.Email, TelProprio = info.TelProprio, Ctyp = info.Ctyp, EstAutorise = info.EstAutorise, Fonction = info.Fonction };
                                 updateInformationPortable.Nouveau = infoN;
                                 try
                                 {
@@ -140,7 +140,7 @@ namespace MELRIREL.VIEWS
 
         private void Button_Clicked_1(object sender, EventArgs e)
         {
-            Rechercher(Recherche.Telephone, recuperationPortableViewModel.Valeur + "972971972" + recuperationPortableViewModel.MotDePasse);
+            Rechercher(Recherche.Telephone, string.IsNullOrEmpty(recuperationPortableViewModel.Valeur) ? null : recuperationPortableViewModel.Valeur + "972971972" + recuperationPortableViewModel.MotDePasse);
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)

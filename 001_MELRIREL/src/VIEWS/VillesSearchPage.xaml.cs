@@ -39,7 +39,7 @@ namespace MELRIREL.VIEWS
         /// Reruns the search with the whole current text on each change, including empty text once
         /// the bar is cleared.
         /// </summary>
-        private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
+        private async void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
             try
             {
@@ -49,7 +49,7 @@ namespace MELRIREL.VIEWS
             }
             catch (Exception ex)
             {
-                
+                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
             }
         }
     }

@@ -26,9 +26,9 @@ namespace MELRIREL.VIEWSMODELS
                 if (text.Trim().Length > 0 && text.Trim().Length > 2)
                 {
                     reference = text.Trim();
-                    // The prefix check uses the untrimmed text, so " ST12" becomes "STST12" while
-                    // "st12" is kept as typed.
-                    if (text.Substring(0, 2).ToUpper() != "ST")
+                    // The prefix check uses the trimmed text, so " ST12" becomes "ST12" while "st12"
+                    // is kept as typed.
+                    if (reference.Substring(0, 2).ToUpper() != "ST")
                         reference = "ST" + text.Trim();
 
                     return Globals.serviceDao.GetDossier(reference);
