@@ -52,7 +52,7 @@ namespace MELRIREL
 
         protected override void OnSleep()
         {
-            BackgroundServicecsAuthorisation.Stop();
+            BackgroundServiceAuthorisation.Stop();
             BackgroundService.Stop();
         }
 
@@ -65,7 +65,7 @@ namespace MELRIREL
                 Globals.IdTablette = Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
                 // Authorisation runs only in mode 1; synchronisation restarts below regardless.
                 if (mode.Mode == 1)
-                    BackgroundServicecsAuthorisation.Start();
+                    BackgroundServiceAuthorisation.Start();
             }
 
             BackgroundService.Start();

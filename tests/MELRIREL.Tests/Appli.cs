@@ -148,7 +148,7 @@ namespace MELRIREL.Tests
         public async ValueTask DisposeAsync()
         {
             BackgroundService.Stop();
-            BackgroundServicecsAuthorisation.Stop();
+            BackgroundServiceAuthorisation.Stop();
             Base?.Dispose();
             if (Serveur != null)
                 await Serveur.DisposeAsync();

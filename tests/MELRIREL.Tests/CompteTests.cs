@@ -161,7 +161,7 @@ namespace MELRIREL.Tests
             }
             // The next authorisation pass.
             int passages = appli.Requetes("GET /Mobile?mode=0&valeur=TEL-0001");
-            BackgroundServicecsAuthorisation.Start();
+            BackgroundServiceAuthorisation.Start();
             await Appli.Attendre(() => appli.Requetes("GET /Mobile?mode=0&valeur=TEL-0001") > passages, "le passage");
             await Task.Delay(500);
             InscriptionPortableDB compte = appli.Base.Table<InscriptionPortableDB>().Single();
@@ -256,7 +256,7 @@ namespace MELRIREL.Tests
             await using Appli appli = await Appli.Demarrer("TEL-0001");
             HttpClient.DefaultProxy = new ProxySauf(new Uri(appli.UrlServeur), "/Mobile");
             int controles = appli.Requetes("GET /ControleAccess");
-            BackgroundServicecsAuthorisation.Start();
+            BackgroundServiceAuthorisation.Start();
             await Appli.Attendre(() => appli.Requetes("GET /ControleAccess") > controles, "le passage");
             await Task.Delay(500);
             InscriptionPortableDB compte = appli.Base.Table<InscriptionPortableDB>().Single();

@@ -1454,7 +1454,7 @@ namespace MELRIREL.Dao
             }
         }
 
-        public List<Journee> GetJourneesTravaiNonSynchro()
+        public List<Journee> GetJourneesTravailNonSynchro()
         {
             List<Journee> journees = null;
 
@@ -2110,14 +2110,14 @@ namespace MELRIREL.Dao
         {
             List<AbscenceDB> Tpresult = null;
 
-            List<AbscenceDB> lstAstation;
+            List<AbscenceDB> lstAbscences;
             try
             {
-                lstAstation = GetAbscencesDB();
+                lstAbscences = GetAbscencesDB();
 
                     Tpresult = null;
-                if (lstAstation == null || lstAstation.Count > 0)
-                    Tpresult = lstAstation.Where(e => !e.EstSynchronise).ToList();
+                if (lstAbscences == null || lstAbscences.Count > 0)
+                    Tpresult = lstAbscences.Where(e => !e.EstSynchronise).ToList();
                 
             }
             catch (Exception e)

@@ -342,7 +342,7 @@ namespace MELRIREL.SERVICES
             }
 
         }
-        public bool EstAuhorise()
+        public bool EstAuthorise()
         {
 
             RestResponse response = null;
@@ -631,7 +631,7 @@ namespace MELRIREL.SERVICES
             }
         }
 
-        public void PostourneesExclues(List<JoursExclu> joursExclus)
+        public void PostJourneesExclues(List<JoursExclu> joursExclus)
         {
             try
             {

@@ -135,7 +135,7 @@ namespace MELRIREL.SERVICES
                     List<JoursExclu> client = listJourneesAexclure.Select(e => new JoursExclu() { Jours = e.Jours }).ToList();
                     // The local flags are set only after the post returns, so a failed post leaves
                     // the days pending for the next attempt.
-                    Globals.serviceSynchro.PostourneesExclues(client);
+                    Globals.serviceSynchro.PostJourneesExclues(client);
                     // New rows carry the same Id, so the update targets the existing records.
                     List<JoursExluDB> listeUpdate = listJourneesAexclure.Select(e => new JoursExluDB() { Id = e.Id, Jours = e.Jours, Synchronise = true }).ToList();
                     Globals.serviceDao.UpdateJourneesExclues(listeUpdate);

@@ -400,7 +400,7 @@ namespace MELRIREL.UTILS
         /// Returns null, not an empty list, when no dossier exists; keeps road vehicles with Db2 or
         /// Db3 set, sorted by Dt9. The type match is exact and case-sensitive.
         /// </summary>
-        public static List<DossierDB> GetDossierVehiculeRoutiler()
+        public static List<DossierDB> GetDossierVehiculeRoutier()
         {
             List<DossierDB> dossierDBs = null;
 
@@ -600,7 +600,7 @@ namespace MELRIREL.UTILS
         /// Null FileTypes allows any file type; the result is null when the picker returns null,
         /// and null entries are filtered out.
         /// </summary>
-        public async static Task<IEnumerable<FileResult>> SelectionnerFichichiers()
+        public async static Task<IEnumerable<FileResult>> SelectionnerFichiers()
         {
             IEnumerable<FileResult> result = await FilePicker.PickMultipleAsync(new PickOptions
             {
@@ -611,7 +611,7 @@ namespace MELRIREL.UTILS
             return fichiersNonNuls;
         }
 
-        public async static Task<FileResult> SelectionnerFichichier()
+        public async static Task<FileResult> SelectionnerFichier()
         {
             FileResult result = await FilePicker.PickAsync(new PickOptions
             {
@@ -623,9 +623,9 @@ namespace MELRIREL.UTILS
         }
 
         /// <summary>
-        /// Same null handling as SelectionnerFichichiers, restricted to image types.
+        /// Same null handling as SelectionnerFichiers, restricted to image types.
         /// </summary>
-        public async static Task<IEnumerable<FileResult>> SelectionnerFichichiersDepuisGallerie()
+        public async static Task<IEnumerable<FileResult>> SelectionnerFichiersDepuisGallerie()
         {
             IEnumerable<FileResult> result = await FilePicker.PickMultipleAsync(new PickOptions
             {
@@ -636,7 +636,7 @@ namespace MELRIREL.UTILS
             return fichiersNonNuls;
         }
 
-        public async static Task<FileResult> SelectionnerFichichierDepuisGallerie()
+        public async static Task<FileResult> SelectionnerFichierDepuisGallerie()
         {
             FileResult result = await FilePicker.PickAsync(new PickOptions
             {

@@ -38,8 +38,8 @@ namespace MELRIREL.VIEWS
     {
       try
       {
-        var repsonse = await DisplayAlert("MELRIREL", "Synchroniser le(s) message(s)", "Oui", "Non");
-        if(repsonse)
+        var reponse = await DisplayAlert("MELRIREL", "Synchroniser le(s) message(s)", "Oui", "Non");
+        if(reponse)
         {
           ContactsSocialViewModel.Synchroniser();
           // Rebuilt only after confirmation, so the list shows what is still unsent.
@@ -60,8 +60,8 @@ namespace MELRIREL.VIEWS
         // CommandParameter is bound to the row item itself, so this is the message whose menu was
         // used.
         var contact = menuItem.CommandParameter as ContactSocialDB;
-        var repsonse = await DisplayAlert("MELRIREL", "Supprimer le message", "Oui", "Non");
-        if(repsonse)
+        var reponse = await DisplayAlert("MELRIREL", "Supprimer le message", "Oui", "Non");
+        if(reponse)
         {
           ContactsSocialViewModel.Supprimer(contact);
           Init();
@@ -85,8 +85,8 @@ namespace MELRIREL.VIEWS
       {
         MenuItem menuItem = (MenuItem)sender;
         var contact = menuItem.CommandParameter as ContactSocialDB;
-        var repsonse = await DisplayAlert("MELRIREL", "Synchroniser le message", "Oui", "Non");
-        if(repsonse)
+        var reponse = await DisplayAlert("MELRIREL", "Synchroniser le message", "Oui", "Non");
+        if(reponse)
         {
           ContactsSocialViewModel.SynchroniserItem(contact);
           Init();

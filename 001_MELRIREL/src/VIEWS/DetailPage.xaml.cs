@@ -81,7 +81,7 @@ namespace MELRIREL.VIEWS {
         }
         void Synchroniser(PanneDB panneDB) {
             try {
-                detailViewModel.Syncrhoniser(panneDB);
+                detailViewModel.Synchroniser(panneDB);
             } catch (Exception ex) {
                 throw ex;
             }

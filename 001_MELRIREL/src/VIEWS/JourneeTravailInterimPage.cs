@@ -34,14 +34,14 @@ namespace MELRIREL.VIEWS
 
         private async void GestionDate(DateTime date)
         {
-            CalendrierJourneeTravailDB calendrierJournerTravail = null;
+            CalendrierJourneeTravailDB calendrierJourneeTravail = null;
             try
             {
                 // If the calendar lookup fails, the value stays null and is reported below as
                 // "Date non valide", not as the original error.
                 try 
                 {
-                    calendrierJournerTravail = journeeTravailInterimViewModel.InformationDate(date);
+                    calendrierJourneeTravail = journeeTravailInterimViewModel.InformationDate(date);
                 }
                 catch (Exception)
                 {
@@ -65,7 +65,7 @@ namespace MELRIREL.VIEWS
                     throw new Exception("Saisie impossible vous êtiez absent ce jour toute la journée");
                 }
                 
-                if (calendrierJournerTravail != null)
+                if (calendrierJourneeTravail != null)
                 {
                     if (journeeTravailInterimViewModel.CalendrierJourneeSelected != null)
                     {
@@ -74,25 +74,25 @@ namespace MELRIREL.VIEWS
                         // keeps the hours already entered.
                         if (journeeTravailInterimViewModel.CalendrierJourneeSelected.Date != date)
                         {
-                            journeeTravailInterimViewModel.DefinirHoraireDebutJourneSuiteSelectionDate(calendrierJournerTravail);
-                            journeeTravailInterimViewModel.DefinirEtatiSaisieDebutJourneeSuiteSelectionDate(calendrierJournerTravail);
+                            journeeTravailInterimViewModel.DefinirHoraireDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
+                            journeeTravailInterimViewModel.DefinirEtatSaisieDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
                         }
                     }
                     else
                     {
-                        journeeTravailInterimViewModel.DefinirHoraireDebutJourneSuiteSelectionDate(calendrierJournerTravail);
-                        journeeTravailInterimViewModel.DefinirEtatiSaisieDebutJourneeSuiteSelectionDate(calendrierJournerTravail);
+                        journeeTravailInterimViewModel.DefinirHoraireDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
+                        journeeTravailInterimViewModel.DefinirEtatSaisieDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
                     }
 
                     // The date is stored before the validity check below, so a closed day still
                     // becomes the selected date, with entry disabled.
-                    journeeTravailInterimViewModel.CalendrierJourneeSelected = calendrierJournerTravail;
+                    journeeTravailInterimViewModel.CalendrierJourneeSelected = calendrierJourneeTravail;
                     journeeTravailInterimViewModel.journeeTravail.Date = date;
 
                     // Entry is enabled only for a calendar day marked valid. A closed day disables
                     // it and then raises the "Entreprise fermée" alert.
-                    journeeTravailInterimViewModel.ActiverDesactiverSaisie(calendrierJournerTravail.Valide);
-                    if (!calendrierJournerTravail.Valide) throw new Exception("Entreprise fermée");
+                    journeeTravailInterimViewModel.ActiverDesactiverSaisie(calendrierJourneeTravail.Valide);
+                    if (!calendrierJourneeTravail.Valide) throw new Exception("Entreprise fermée");
 
                     journeeTravailInterimViewModel.GestionActivationZoneSaisieSelonDate();
                 }
@@ -240,7 +240,7 @@ namespace MELRIREL.VIEWS
         {
             // Ticking the meal fills in the end of morning and the afternoon restart, then locks
             // those two times. Unticking unlocks them and leaves their values as they are.
-            if(e.Value)journeeTravailInterimViewModel.DefinirHoarairFinMatineeRepriseApresMidi();
+            if(e.Value)journeeTravailInterimViewModel.DefinirHoraireFinMatineeRepriseApresMidi();
             journeeTravailInterimViewModel.ActiverDesactiverHoraireFinMatineeDebutAprem(!e.Value);
             journeeTravailInterimViewModel.CalculerTempsTotalTravail();
         }
@@ -322,7 +322,7 @@ namespace MELRIREL.VIEWS
         {
             // Same handling as the meal checkbox: switching on fills and locks the midday times,
             // switching off unlocks them.
-            if (e.Value) journeeTravailInterimViewModel.DefinirHoarairFinMatineeRepriseApresMidi();
+            if (e.Value) journeeTravailInterimViewModel.DefinirHoraireFinMatineeRepriseApresMidi();
             journeeTravailInterimViewModel.ActiverDesactiverHoraireFinMatineeDebutAprem(!e.Value);
             journeeTravailInterimViewModel.CalculerTempsTotalTravail();
         }

@@ -156,8 +156,8 @@ namespace MELRIREL.VIEWS
                 {
                     CalendrierJourneeTravailDB calendrierJourneeTravail = null;
                     calendrierJourneeTravail = journeeTravailViewModel.InformationDate(journeeTravailViewModel.journeeTravail.Date);
-                    journeeTravailViewModel.DefinirHoraireDebutJourneSuiteSelectionDate(calendrierJourneeTravail);
-                    journeeTravailViewModel.DefinirEtatiSaisieDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
+                    journeeTravailViewModel.DefinirHoraireDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
+                    journeeTravailViewModel.DefinirEtatSaisieDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
                 }
                 catch (Exception) { }
             }
@@ -272,12 +272,12 @@ namespace MELRIREL.VIEWS
         {
             try
             {
-                CalendrierJourneeTravailDB calendrierJournerTravail = null;
+                CalendrierJourneeTravailDB calendrierJourneeTravail = null;
                 try
                 {
                     // A lookup failure leaves the calendar null, which is reported as "Date non
                     // valide" below.
-                    calendrierJournerTravail = journeeTravailViewModel.InformationDate(date);
+                    calendrierJourneeTravail = journeeTravailViewModel.InformationDate(date);
                 }
                 catch (Exception) { }
                 // This record only carries the date for the already-entered check.
@@ -295,7 +295,7 @@ namespace MELRIREL.VIEWS
                     journeeTravailViewModel.ActiverDesactiverSaisie(false);
                     throw new Exception("Saisie impossible vous êtiez absent ce jour toute la journée");
                 }
-                if (calendrierJournerTravail != null)
+                if (calendrierJourneeTravail != null)
                 {
                     // Start times are set from the calendar only when no calendar day is selected
                     // yet or the date has changed. Reselecting the same date keeps times the user
@@ -304,21 +304,21 @@ namespace MELRIREL.VIEWS
                     {
                         if (journeeTravailViewModel.CalendrierJourneeSelected.Date != date)
                         {
-                            journeeTravailViewModel.DefinirHoraireDebutJourneSuiteSelectionDate(calendrierJournerTravail);
-                            journeeTravailViewModel.DefinirEtatiSaisieDebutJourneeSuiteSelectionDate(calendrierJournerTravail);
+                            journeeTravailViewModel.DefinirHoraireDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
+                            journeeTravailViewModel.DefinirEtatSaisieDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
                         }
                     }
                     else
                     {
-                        journeeTravailViewModel.DefinirHoraireDebutJourneSuiteSelectionDate(calendrierJournerTravail);
-                        journeeTravailViewModel.DefinirEtatiSaisieDebutJourneeSuiteSelectionDate(calendrierJournerTravail);
+                        journeeTravailViewModel.DefinirHoraireDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
+                        journeeTravailViewModel.DefinirEtatSaisieDebutJourneeSuiteSelectionDate(calendrierJourneeTravail);
                     }
                     // The calendar day and the date are stored before the validity test, so a
                     // closed day still becomes the current date with entry disabled.
-                    journeeTravailViewModel.CalendrierJourneeSelected = calendrierJournerTravail;
+                    journeeTravailViewModel.CalendrierJourneeSelected = calendrierJourneeTravail;
                     journeeTravailViewModel.journeeTravail.Date = date;
-                    journeeTravailViewModel.ActiverDesactiverSaisie(calendrierJournerTravail.Valide);
-                    if (!calendrierJournerTravail.Valide) throw new Exception("Entreprise fermée");
+                    journeeTravailViewModel.ActiverDesactiverSaisie(calendrierJourneeTravail.Valide);
+                    if (!calendrierJourneeTravail.Valide) throw new Exception("Entreprise fermée");
                     journeeTravailViewModel.GestionActivationZoneSaisieSelonDate();
 
                 }
@@ -338,7 +338,7 @@ namespace MELRIREL.VIEWS
             
             // When the meal box is ticked, the end-of-morning and afternoon-restart times are
             // filled first, then locked. The total is recalculated last so it uses them.
-            if (e.Value) journeeTravailViewModel.DefinirHoarairFinMatineeRepriseApresMidi();
+            if (e.Value) journeeTravailViewModel.DefinirHoraireFinMatineeRepriseApresMidi();
             journeeTravailViewModel.ActiverDesactiverHoraireFinMatineeDebutAprem(!e.Value);
             journeeTravailViewModel.CalculerTempsTotalTravail();
         }
@@ -411,7 +411,7 @@ namespace MELRIREL.VIEWS
         {
             // This is the same sequence as ChkRepas_CheckedChanged, for the switch version of the
             // meal choice.
-            if (e.Value) journeeTravailViewModel.DefinirHoarairFinMatineeRepriseApresMidi();
+            if (e.Value) journeeTravailViewModel.DefinirHoraireFinMatineeRepriseApresMidi();
             journeeTravailViewModel.ActiverDesactiverHoraireFinMatineeDebutAprem(!e.Value);
             journeeTravailViewModel.CalculerTempsTotalTravail();
         }

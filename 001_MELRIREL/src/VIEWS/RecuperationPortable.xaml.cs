@@ -120,7 +120,7 @@ namespace MELRIREL.VIEWS
                             infoPortableView.infoPortable = info;
                             infoPortableView.InscriptionPortable(true);
                             informationPortable.ChargerInfoPortable();
-                            BACKGROUNDSERVICE.BackgroundServicecsAuthorisation.Start();
+                            BACKGROUNDSERVICE.BackgroundServiceAuthorisation.Start();
                             await Navigation.PopPopupAsync(true);
                         }
 

@@ -160,7 +160,7 @@ namespace MELRIREL.VIEWSMODELS
         /// Sends the saved report, reloaded with its files, and marks it as sent only when the
         /// server call did not throw.
         /// </summary>
-        public void Syncrhoniser(PanneDB panne)
+        public void Synchroniser(PanneDB panne)
         {
             try
             {
@@ -198,11 +198,11 @@ namespace MELRIREL.VIEWSMODELS
             IEnumerable<FileResult> resultats;
             if (plusieurs)
             {
-                resultats = depuisGallerie ? await Globals.SelectionnerFichichiersDepuisGallerie() : await Globals.SelectionnerFichichiers();
+                resultats = depuisGallerie ? await Globals.SelectionnerFichiersDepuisGallerie() : await Globals.SelectionnerFichiers();
             }
             else
             {
-                FileResult resultat = depuisGallerie ? await Globals.SelectionnerFichichierDepuisGallerie() : await Globals.SelectionnerFichichier();
+                FileResult resultat = depuisGallerie ? await Globals.SelectionnerFichierDepuisGallerie() : await Globals.SelectionnerFichier();
                 resultats = resultat != null ? new List<FileResult> { resultat } : null;
             }
 

@@ -371,7 +371,7 @@ namespace MELRIREL.VIEWSMODELS
         /// TRUE SELON TYPE EMPLOI SELECTIONNE
         /// FALSE SELON TYPE EMPLOI SELECTIONNE
         /// </summary>
-        public bool EstVisble
+        public bool EstVisible
         {
             get
             {
@@ -580,7 +580,7 @@ namespace MELRIREL.VIEWSMODELS
             {
                 // Filtrer liste des vehicules
                 lstDossierDB = null;
-                lstDossierDB = Globals.GetDossierVehiculeRoutiler();
+                lstDossierDB = Globals.GetDossierVehiculeRoutier();
             }
             catch (Exception)
             {              
@@ -835,7 +835,7 @@ namespace MELRIREL.VIEWSMODELS
         /// Définir l'heure de début de journée en fonction de l'horaire calendrier tel avec la date
         /// </summary>
         /// <param name="date"></param>
-        public void DefinirHoraireDebutJourneSuiteSelectionDate(CalendrierJourneeTravailDB date)
+        public void DefinirHoraireDebutJourneeSuiteSelectionDate(CalendrierJourneeTravailDB date)
         {
             // Vérifier heure libre
             if (date.Heure.TotalMinutes == new TimeSpan(1, 00, 00).TotalMinutes)
@@ -847,7 +847,7 @@ namespace MELRIREL.VIEWSMODELS
         /// Définir text info Etat de la salaie de debut de journée
         /// </summary>
         /// <param name="date"></param>
-        public void DefinirEtatiSaisieDebutJourneeSuiteSelectionDate(CalendrierJourneeTravailDB date)
+        public void DefinirEtatSaisieDebutJourneeSuiteSelectionDate(CalendrierJourneeTravailDB date)
         {
             string textEtat = string.Empty;
             // Vérifier si date du jour
@@ -929,7 +929,7 @@ namespace MELRIREL.VIEWSMODELS
         /// <summary>
         /// Gerer Ouverture fin matin début apres-midi
         /// </summary>
-        public void DefinirHoarairFinMatineeRepriseApresMidi()
+        public void DefinirHoraireFinMatineeRepriseApresMidi()
         {
             // Definir horaire fin de matinée
             if (this.EstTravailMatin)

@@ -191,7 +191,7 @@ namespace MELRIREL.VIEWSMODELS
         {
             try
             {
-                List<Journee> journees = Globals.serviceDao.GetJourneesTravaiNonSynchro();
+                List<Journee> journees = Globals.serviceDao.GetJourneesTravailNonSynchro();
                 if (journees != null && journees.Count > 0)
                     SynchroniserJournees(journees);
             }

@@ -34,7 +34,7 @@ namespace MELRIREL.VIEWSMODELS
                     Globals.IdTablette = Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
                     //lorsque l'utilisateur est incrit, je démarre le background service
                     if(Globals.EstInscrit)
-                        BACKGROUNDSERVICE.BackgroundServicecsAuthorisation.Start();
+                        BACKGROUNDSERVICE.BackgroundServiceAuthorisation.Start();
                     p = new MainPage();
                 }
             }

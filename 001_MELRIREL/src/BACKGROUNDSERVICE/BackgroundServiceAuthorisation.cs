@@ -12,7 +12,7 @@ namespace MELRIREL.BACKGROUNDSERVICE
     /// Polls every two minutes to check the phone's authorization, refresh its local registration
     /// and close the app when access is refused.
     /// </summary>
-    public class BackgroundServicecsAuthorisation
+    public class BackgroundServiceAuthorisation
     {
         private static bool isRunning;
         private static int boucle;
@@ -50,12 +50,12 @@ namespace MELRIREL.BACKGROUNDSERVICE
                         //Récupération des information du portable 
                         
                         bool retour = false;
-                        // If EstAuhorise or InformationPortable throws, the whole check for this
+                        // If EstAuthorise or InformationPortable throws, the whole check for this
                         // pass is skipped and the loop waits two minutes.
                         try
                         {
                             //Retour Authorisation 
-                            retour = Globals.serviceSynchro.EstAuhorise();
+                            retour = Globals.serviceSynchro.EstAuthorise();
 
                             //Informations du portable
                             try
