@@ -1779,37 +1779,37 @@ namespace MELRIREL.Dao
             {
                 if (lstcalendrier != null && lstcalendrier.Count > 0)
                 {
-                    CalendrierJourneeTravailDB lstAll = null;
+                    CalendrierJourneeTravailDB calendrierDB = null;
                     foreach (var item in lstcalendrier)
                     {
-                        lstAll = null;
+                        calendrierDB = null;
 
                         try
                         {
                             // First throws when the date is missing, and the catch turns that into
                             // a skip. Any other failure is swallowed too, so calendar problems
                             // never fail the configuration load.
-                            lstAll = db.Table<CalendrierJourneeTravailDB>().Where(e => e.Date == item.Date).First();
+                            calendrierDB = db.Table<CalendrierJourneeTravailDB>().Where(e => e.Date == item.Date).First();
                         }
                         catch (Exception)
                         {
 
                         }
 
-                        if (lstAll != null)
+                        if (calendrierDB != null)
                         {
                             // Id and Date come from the stored row, so Update hits that row. Only
                             // the validation flag, hours and day type are taken from the server.
-                            var lstdb = new CalendrierJourneeTravailDB
+                            var calendrierModifie = new CalendrierJourneeTravailDB
                             {
-                                Id = lstAll.Id,
-                                Date = lstAll.Date,
+                                Id = calendrierDB.Id,
+                                Date = calendrierDB.Date,
                                 Valide = item.Valide,
                                 Heure = item.Heure,
                                 typeJourneeAngenda = (int)item.typeJourneeAngenda
                             };
 
-                            db.Update(lstdb);
+                            db.Update(calendrierModifie);
 
                         }
 

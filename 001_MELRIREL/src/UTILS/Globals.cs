@@ -429,7 +429,7 @@ namespace MELRIREL.UTILS
         /// </summary>
         public static DossierDB FormaterDossierDb(DossierDB dossierDB)
         {
-            DossierDB dossierDB1 = new DossierDB
+            DossierDB dossierFormate = new DossierDB
             {
                 Dcod = dossierDB.Dcod,
                 Db2 = dossierDB.Db2,
@@ -443,7 +443,7 @@ namespace MELRIREL.UTILS
                 LibelleFormate = CompleterChaine("N°" + dossierDB.Dt9, 10) + CompleterChaine(dossierDB.Dcod, 10) + CompleterChaine(dossierDB.Dlib, 10) + CompleterChaine(dossierDB.Dt1, 10)
             };
 
-            return dossierDB1;
+            return dossierFormate;
         }
 
         /// <summary>

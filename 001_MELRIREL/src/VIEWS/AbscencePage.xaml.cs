@@ -13,7 +13,7 @@ namespace MELRIREL.VIEWS
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AbscencePage : TabbedPage
     {
-        AbscenceViewModel abscencesViewModel;
+        AbscenceViewModel abscenceViewModel;
         AbscenceDB _abscenceDB;
 
 
@@ -27,31 +27,31 @@ namespace MELRIREL.VIEWS
 
         void Init()
         {
-            abscencesViewModel = new AbscenceViewModel(_abscenceDB);
+            abscenceViewModel = new AbscenceViewModel(_abscenceDB);
 
-            BindingContext = abscencesViewModel;
+            BindingContext = abscenceViewModel;
 
-            abscencesViewModel.ChargerInfo();
+            abscenceViewModel.ChargerInfo();
         }
 
         private void DatePicker_DateSelected(object sender, DateChangedEventArgs e)
         {
             // Days off are recomputed first, then the choice list is reloaded, then the spread
             // days are summed, and the Bravo check runs last on those new totals.
-            abscencesViewModel.CalculerNombreDeCongePris();
-            abscencesViewModel.ChargerListeJoursConge();
-            abscencesViewModel.CalculerNombreJoursPose();
+            abscenceViewModel.CalculerNombreDeCongePris();
+            abscenceViewModel.ChargerListeJoursConge();
+            abscenceViewModel.CalculerNombreJoursPose();
 
-            abscencesViewModel.AfficherBravo();
+            abscenceViewModel.AfficherBravo();
         }
 
         private void Picker_SelectedIndexChanged(object sender, EventArgs e)
         {
-            abscencesViewModel.CalculerNombreDeCongePris();
-            abscencesViewModel.ChargerListeJoursConge();
-            abscencesViewModel.CalculerNombreJoursPose();
+            abscenceViewModel.CalculerNombreDeCongePris();
+            abscenceViewModel.ChargerListeJoursConge();
+            abscenceViewModel.CalculerNombreJoursPose();
 
-            abscencesViewModel.AfficherBravo();
+            abscenceViewModel.AfficherBravo();
         }
 
         /// <summary>
@@ -60,15 +60,15 @@ namespace MELRIREL.VIEWS
         /// </summary>
         private void Conges_SelectedIndexChanged(object sender, EventArgs e)
         {
-            abscencesViewModel.CalculerNombreJoursPose();
-            abscencesViewModel.AfficherBravo();
+            abscenceViewModel.CalculerNombreJoursPose();
+            abscenceViewModel.AfficherBravo();
         }
 
         private void ModeReponse_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Sets the keyboard type before loading the details for the chosen reply mode.
-            abscencesViewModel.DefinirTypeSaisieClavier();
-            abscencesViewModel.ChargerInformationSelonModeReponse();
+            abscenceViewModel.DefinirTypeSaisieClavier();
+            abscenceViewModel.ChargerInformationSelonModeReponse();
         }
 
         async void ImageButton_Clicked(object sender, System.EventArgs e)
@@ -82,9 +82,9 @@ namespace MELRIREL.VIEWS
                     {
                         try
                         {
-                            abscencesViewModel.Enregistrer();
+                            abscenceViewModel.Enregistrer();
                             AbscencesViewModel abscencesView = new AbscencesViewModel();
-                            abscencesView.Synchroniser(abscencesViewModel.abscenceDB);
+                            abscencesView.Synchroniser(abscenceViewModel.abscenceDB);
                         }
                         catch (Exception ex)
                         {
@@ -108,7 +108,7 @@ namespace MELRIREL.VIEWS
                     }
                     else
                     {
-                        abscencesViewModel.Enregistrer();
+                        abscenceViewModel.Enregistrer();
                         await Application.Current.MainPage.Navigation.PopAsync();
                     }
                 }
@@ -124,7 +124,7 @@ namespace MELRIREL.VIEWS
 
         private void Button_Clicked(object sender, System.EventArgs e)
         {
-            abscencesViewModel.EstVisibleBravo = true;
+            abscenceViewModel.EstVisibleBravo = true;
         }
     }
 }

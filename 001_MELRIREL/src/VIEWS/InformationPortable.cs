@@ -65,8 +65,8 @@ namespace MELRIREL.VIEWS
                     // Ctyp only gets "Interim" when the TEAM button is unchecked, which includes
                     // the case where neither button is chosen.
                     infoPortableView.infoPortable.Ctyp = infoPortableView.EstTeamMelriRel == true ? "TEAM Melrirel" : "Interim";
-                    // InscriptionPortable is called twice, with false before Test and with true
-                    // after it; the order of these three calls is kept as is.
+                    // InscriptionPortable is called twice, with false before EnvoyerInscription
+                    // and with true after it; the order of these three calls is kept as is.
                     infoPortableView.InscriptionPortable(false);
                     await Envoyer_message_encours();
                     infoPortableView.InscriptionPortable(true);
@@ -160,7 +160,7 @@ namespace MELRIREL.VIEWS
         }
         private async Task Envoyer_message_encours()
         {
-            await Task.Run(() => infoPortableView.Test());
+            await Task.Run(() => infoPortableView.EnvoyerInscription());
 
         }
 

@@ -142,13 +142,13 @@ namespace MELRIREL.VIEWS
                 TypeEmploiDB typeEmploiSelected = (TypeEmploiDB)picker.SelectedItem;
                 // The label is read before the list reloads, because reloading can replace
                 // VehiculeSelected. If there is no vehicle, the picker is cleared.
-                string chantierSelect = string.Empty;
+                string vehiculeSelect = string.Empty;
                 if (journeeTravailViewModel.VehiculeSelected != null)
-                    chantierSelect = journeeTravailViewModel.VehiculeSelected.LibelleFormate;
+                    vehiculeSelect = journeeTravailViewModel.VehiculeSelected.LibelleFormate;
                 journeeTravailViewModel.typeEmploiSelected = typeEmploiSelected;
                 journeeTravailViewModel.GestionAffichageZone();
                 journeeTravailViewModel.ChargerVehiculeSelonTypeEmploi();
-                SelectionnerElement(LstVehicule, chantierSelect);
+                SelectionnerElement(LstVehicule, vehiculeSelect);
                 journeeTravailViewModel.AfficherMasquerRepasChantier();
                 // The start time and entry state are recalculated for the record's current date. A
                 // failure here is ignored, so the type change still counts.
@@ -185,8 +185,8 @@ namespace MELRIREL.VIEWS
             try
             {
                 Picker picker = (Picker)sender;
-                DossierDB chantier = (DossierDB)picker.SelectedItem;
-                journeeTravailViewModel.VehiculeSelected = chantier;
+                DossierDB vehicule = (DossierDB)picker.SelectedItem;
+                journeeTravailViewModel.VehiculeSelected = vehicule;
             }
             catch (Exception)
             {

@@ -37,7 +37,7 @@ namespace MELRIREL.VIEWS
         if (answer)
         {
           mainConfigurationView.CreerBdd();
-          await sw();
+          await ChargerConfigurationAsync();
           await DisplayAlert("MELRIREL", "Traitement terminé", "OK");
         }
       }
@@ -48,7 +48,7 @@ namespace MELRIREL.VIEWS
       }
 
     }
-    private async Task sw()
+    private async Task ChargerConfigurationAsync()
     {
       // Runs off the UI thread so the page stays responsive while the configuration reloads.
       await Task.Run(() => mainConfigurationView.ChargerConfiguration());

@@ -134,7 +134,7 @@ namespace MELRIREL.VIEWSMODELS
         /// Sends the registration to the server (POST /Mobile); a failure is passed on so the
         /// page stops there.
         /// </summary>
-        public void Test()
+        public void EnvoyerInscription()
         {
             isRunning = true;
             isVisible = true;
