@@ -58,13 +58,9 @@ namespace MELRIREL.BACKGROUNDSERVICE
                             retour = Globals.serviceSynchro.EstAuthorise();
 
                             //Informations du portable
-                            try
-                            {
-                                // The first argument is always 0 here, so the phone is only looked
-                                // up by Globals.IdTablette.
-                                infoPortableWS = Globals.serviceSynchro.InformationPortable(0, Globals.IdTablette);
-                            }
-                            catch (Exception e) { throw e; }
+                            // The first argument is always 0 here, so the phone is only looked up
+                            // by Globals.IdTablette.
+                            infoPortableWS = Globals.serviceSynchro.InformationPortable(0, Globals.IdTablette);
 
                             //Si le portable existe dans la base de donnée
                             if (infoPortableWS != null)

@@ -102,9 +102,8 @@ namespace MELRIREL.Dao
             var sqlCmd = db.CreateCommand("SELECT COUNT(1) FROM SQLITE_MASTER WHERE TYPE = @TYPE AND NAME = @NAME", new object[]{});
             sqlCmd.Bind("@TYPE", "table");
             sqlCmd.Bind("@NAME", Table);
-            var resultcount = (int)sqlCmd.ExecuteScalar<int>();
-            var exist = resultcount > 0 ? true : false;
-            return exist;
+            var resultcount = sqlCmd.ExecuteScalar<int>();
+            return resultcount > 0;
         }
 
         /// <summary>
@@ -2115,7 +2114,6 @@ namespace MELRIREL.Dao
             {
                 lstAbscences = GetAbscencesDB();
 
-                    Tpresult = null;
                 if (lstAbscences == null || lstAbscences.Count > 0)
                     Tpresult = lstAbscences.Where(e => !e.EstSynchronise).ToList();
                 

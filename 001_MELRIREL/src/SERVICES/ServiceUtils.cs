@@ -74,24 +74,17 @@ namespace MELRIREL.SERVICES
         {
             try
             {
-                try
-                {
 
-                    List<Journee> listJournee = null;
-                    listJournee = Globals.serviceSynchro.GetJournees();
-                    // The same day list feeds both the day and the absence inserts.
-                    Globals.serviceDao.InsererJourneeDeSollo(listJournee);
-                    Globals.serviceDao.InsererAbsenceDeSollo(listJournee);
+                List<Journee> listJournee = null;
+                listJournee = Globals.serviceSynchro.GetJournees();
+                // The same day list feeds both the day and the absence inserts.
+                Globals.serviceDao.InsererJourneeDeSollo(listJournee);
+                Globals.serviceDao.InsererAbsenceDeSollo(listJournee);
 
 
-                    List<JoursExclu> joursExclues = Globals.serviceSynchro.GetJourneesExclues();
-                    Globals.serviceDao.InsererJourneesExcluesDeSollo(joursExclues);
+                List<JoursExclu> joursExclues = Globals.serviceSynchro.GetJourneesExclues();
+                Globals.serviceDao.InsererJourneesExcluesDeSollo(joursExclues);
 
-                }
-                catch (Exception e)
-                {
-                    throw e;
-                }
             }
             catch (Exception e)
             {

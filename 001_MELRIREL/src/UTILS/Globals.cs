@@ -291,7 +291,6 @@ namespace MELRIREL.UTILS
             TempsTravail conduiteSoir = null;
             DossierDB dossierDB = null;
 
-            dossierDB = null;
             string _dcod = string.Empty;
             try
             {
@@ -467,8 +466,8 @@ namespace MELRIREL.UTILS
         }
 
         /// <summary>
-        /// Returns null when the DAO throws; the object created just before is replaced by the DAO
-        /// result either way.
+        /// Returns null when no registration is stored. When the DAO throws, the empty object
+        /// created first is returned.
         /// </summary>
         public static InfoPortable GetInfoPortable()
         {
@@ -619,7 +618,7 @@ namespace MELRIREL.UTILS
                 FileTypes = null
             });
             // Null means the user cancelled the selection.
-            return result != null ? result : null;
+            return result;
         }
 
         /// <summary>
@@ -643,7 +642,7 @@ namespace MELRIREL.UTILS
                 PickerTitle = "Selectionner images",
                 FileTypes = FilePickerFileType.Images
             });
-            return result != null ? result : null;
+            return result;
         }
     }
 }

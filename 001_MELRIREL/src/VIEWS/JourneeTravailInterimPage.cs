@@ -152,8 +152,6 @@ namespace MELRIREL.VIEWS
             bool repons = await DisplayAlert("MELRIREL", "Enregistrer", "Oui", "Non");
             if (repons)
             {
-                int taipas = 0;
-                System.Exception truc = null;
                 try
                 {
                     journeeTravailInterimViewModel.Enregistrer();
@@ -179,13 +177,8 @@ namespace MELRIREL.VIEWS
                 }
                 catch (System.Exception ex)
                 {
-                    truc = ex ;
-                    taipas = 1 ;
+                    await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
                 }
-                // The error alert is shown after the catch block rather than inside it, using the
-                // flag and the exception kept there.
-                if(taipas == 1)
-                    await DisplayAlert("MELRIREL", "Erreur: " + truc.Message, "OK");
             }
         }
 

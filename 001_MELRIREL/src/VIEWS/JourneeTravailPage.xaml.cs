@@ -75,8 +75,8 @@ namespace MELRIREL.VIEWS
             }
         }
         /// <summary>
-        /// Saves only after the user confirms. An error from saving or navigating is shown once,
-        /// after the inner try.
+        /// Saves only after the user confirms. An error from saving or navigating is shown once, in
+        /// an alert.
         /// </summary>
         async void Sauvegarder_Clicked(System.Object sender, System.EventArgs e)
         {
@@ -85,48 +85,36 @@ namespace MELRIREL.VIEWS
             {
                 try
                 {
-                    int etat = 0;
-                    Exception exep = null;
-                    try
+                    journeeTravailViewModel.Enregistrer();
+                    // In Public mode the record is also sent to the server right away, and the
+                    // user is taken back to the connection page.
+                    if (Globals.ModeConnexion == ENUMS.eModeConnexion.Public)
                     {
-                        journeeTravailViewModel.Enregistrer();
-                        // In Public mode the record is also sent to the server right away, and the
-                        // user is taken back to the connection page.
-                        if (Globals.ModeConnexion == ENUMS.eModeConnexion.Public)
+                        try
                         {
-                            try
-                            {
-                                // A sync failure is shown but does not undo the local save, and
-                                // navigation still goes ahead.
-                                journeesTravailViewModel.SynchroniserUnitaire(journeeTravailViewModel.journeeTravail);
-                            }
-                            catch (Exception ex)
-                            {
-                                await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
-                            }
-                            // Count - 2 is the page just below this one, so doing it twice removes
-                            // the two pages under it. For example [A, B, C, this] becomes [A,
-                            // this]. After the push it is [A, this, Connexion], and removing index
-                            // 1 leaves [A, Connexion]. The stack needs at least three pages here.
-                            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
-                            Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
-                            await Navigation.PushAsync(new ConnexionPage());
-                            Navigation.RemovePage(Navigation.NavigationStack[1]);
+                            // A sync failure is shown but does not undo the local save, and
+                            // navigation still goes ahead.
+                            journeesTravailViewModel.SynchroniserUnitaire(journeeTravailViewModel.journeeTravail);
                         }
-                        else
-                            await Application.Current.MainPage.Navigation.PopAsync();
+                        catch (Exception ex)
+                        {
+                            await DisplayAlert("MELRIREL", "Erreur: " + ex.Message, "OK");
+                        }
+                        // Count - 2 is the page just below this one, so doing it twice removes
+                        // the two pages under it. For example [A, B, C, this] becomes [A,
+                        // this]. After the push it is [A, this, Connexion], and removing index
+                        // 1 leaves [A, Connexion]. The stack needs at least three pages here.
+                        Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
+                        Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
+                        await Navigation.PushAsync(new ConnexionPage());
+                        Navigation.RemovePage(Navigation.NavigationStack[1]);
                     }
-                    catch (Exception ex)
-                    {
-                        exep = ex;
-                        etat = 1;
-                    }
-                    if (etat == 1)
-                        await DisplayAlert("MELRIREL", exep.Message, "OK");
+                    else
+                        await Application.Current.MainPage.Navigation.PopAsync();
                 }
-                finally
+                catch (Exception ex)
                 {
-
+                    await DisplayAlert("MELRIREL", ex.Message, "OK");
                 }
             }
         }

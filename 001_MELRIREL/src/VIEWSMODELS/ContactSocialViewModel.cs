@@ -33,7 +33,7 @@ namespace MELRIREL.VIEWSMODELS
         {
             get
             {
-                return Globals.ModeConnexion == eModeConnexion.Perso ? true : false;
+                return Globals.ModeConnexion == eModeConnexion.Perso;
             }
         }
 

@@ -27,8 +27,7 @@ namespace MELRIREL.VIEWSMODELS
         {
             try
             {
-                List<ContactSocialDB> listcss = new List<ContactSocialDB>();
-                listcss = Globals.serviceDao.GetListContactSocial();
+                List<ContactSocialDB> listcss = Globals.serviceDao.GetListContactSocial();
                 foreach (ContactSocialDB css in listcss)
                 {
                     contactSocials.Add(css);

@@ -383,7 +383,7 @@ namespace MELRIREL.VIEWSMODELS
                 {
                     // With no job type chosen yet this returns true, so the driving fields show
                     // until a job type other than CONDUITE is picked.
-                    return typeEmploiSelected.Id == (int)Globals.TypeEmploiEnum.CONDUITE ? true : false;
+                    return typeEmploiSelected.Id == (int)Globals.TypeEmploiEnum.CONDUITE;
                 }
             }
         }
@@ -579,7 +579,6 @@ namespace MELRIREL.VIEWSMODELS
             try
             {
                 // Filtrer liste des vehicules
-                lstDossierDB = null;
                 lstDossierDB = Globals.GetDossierVehiculeRoutier();
             }
             catch (Exception)
@@ -717,7 +716,6 @@ namespace MELRIREL.VIEWSMODELS
                     journee.DebutMatin = this._HeureDebutMatin;
                     journee.commentaireDebutMatin = this.journeeTravail.commentaireDebutMatin;
 
-                    journee.FinMatin = this._HeureFinMatin;
                     journee.FinMatin = this._HeureFinMatin;
                     journee.commentaireFinMatin = this.journeeTravail.commentaireFinMatin;
 
@@ -924,7 +922,7 @@ namespace MELRIREL.VIEWSMODELS
             // the entered start is not earlier than the planned hour. Example: planned 07:30 and
             // entered 07:15 is invalid; entered 07:45 is valid. CalendrierJourneeSelected must be
             // loaded first.
-            return CalendrierJourneeSelected.Heure == new TimeSpan(1, 00, 00) || HeureDebutMatin >= CalendrierJourneeSelected.Heure ? true : false;
+            return CalendrierJourneeSelected.Heure == new TimeSpan(1, 00, 00) || HeureDebutMatin >= CalendrierJourneeSelected.Heure;
         }
         /// <summary>
         /// Gerer Ouverture fin matin début apres-midi

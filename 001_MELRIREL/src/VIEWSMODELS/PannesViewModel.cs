@@ -31,7 +31,6 @@ namespace MELRIREL.VIEWSMODELS
                     // without error.
                     lst = lst
                     .Where(e => !e.Synchronise)
-                    .Select(e => e)
                     .ToList();
                     foreach (PanneDisplay item in lst)
                     {

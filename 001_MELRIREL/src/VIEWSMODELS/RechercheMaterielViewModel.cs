@@ -12,7 +12,7 @@ namespace MELRIREL.VIEWSMODELS
         {
             get
             {
-                return Globals.ModeConnexion == eModeConnexion.Perso ? true : false;
+                return Globals.ModeConnexion == eModeConnexion.Perso;
             }
         }
 
