@@ -1,5 +1,6 @@
 using MELRIREL.BACKGROUNDSERVICE;
 using MELRIREL.Dao;
+using MELRIREL.ENUMS;
 using MELRIREL.SERVICES;
 using MELRIREL.TABLES;
 using MELRIREL.VIEWS;
@@ -63,8 +64,8 @@ namespace MELRIREL
             {
 
                 Globals.IdTablette = Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
-                // Authorisation runs only in mode 1; synchronisation restarts below regardless.
-                if (mode.Mode == 1)
+                // Authorisation runs only in Perso mode; synchronisation restarts below regardless.
+                if (mode.Mode == (int)eModeConnexion.Perso)
                     BackgroundServiceAuthorisation.Start();
             }
 

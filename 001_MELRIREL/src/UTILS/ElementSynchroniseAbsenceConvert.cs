@@ -1,3 +1,4 @@
+using MELRIREL.ENUMS;
 using MELRIREL.TABLES;
 using System;
 using Xamarin.Forms;
@@ -21,19 +22,19 @@ namespace MELRIREL.UTILS
                 // have their own colour.
                 switch (absence.Statut)
                 {
-                    case 0:
+                    case (int)etypeStatutAbsence.NonTraite:
                         r = Color.Yellow;
                         break;
-                    case 1:
+                    case (int)etypeStatutAbsence.EncoursDeTraitement:
                         r = Color.Purple;
                         break;
-                    case 2:
+                    case (int)etypeStatutAbsence.Refuse:
                         r = Color.Red;
                         break;
-                    case 3:
+                    case (int)etypeStatutAbsence.Validee:
                         r = Color.GreenYellow;
                         break;
-                    case 4:
+                    case (int)etypeStatutAbsence.Annulee:
                         r = Color.Orange;
                         break;
                     default:

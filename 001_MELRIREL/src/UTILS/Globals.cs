@@ -529,15 +529,15 @@ namespace MELRIREL.UTILS
             {
                 new Choix
                 {
-                    Id =2,
+                    Id = (int)etypeReponseDemandeAbscence.Mail,
                     Libelle="Mail (recommandé)"
                 },new Choix
                 {
-                    Id =1,
+                    Id = (int)etypeReponseDemandeAbscence.Sms,
                     Libelle="SMS"
                 },new Choix
                 {
-                    Id =3,
+                    Id = (int)etypeReponseDemandeAbscence.Papier,
                     Libelle="Papier"
                 }
             };

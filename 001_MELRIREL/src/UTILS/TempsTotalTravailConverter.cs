@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace MELRIREL.UTILS
 {
     /// <summary>
-    /// Total worked time for a day row, looked up by Id; types 6, 7 and 8 use the calculation
+    /// Total worked time for a day row, looked up by Id; the interim job types use the calculation
     /// without extra time. An Id of 0 or less gives zero.
     /// </summary>
     public class TempsTotalTravailConverter : IValueConverter
@@ -17,7 +17,7 @@ namespace MELRIREL.UTILS
             if (Val > 0)
             {
                 JourneeTravailDB journeeTravailDB= Globals.serviceDao.GetJourneeTravailDB(Val);
-                if (journeeTravailDB.TypeEmploi == 7 || journeeTravailDB.TypeEmploi == 6 || journeeTravailDB.TypeEmploi == 8)
+                if (journeeTravailDB.TypeEmploi == (int)Globals.TypeEmploiEnum.CONDUITE || journeeTravailDB.TypeEmploi == (int)Globals.TypeEmploiEnum.SERVICE || journeeTravailDB.TypeEmploi == (int)Globals.TypeEmploiEnum.RENFORT)
                 {
                     return CalculerTempsTotalTravailInterim(journeeTravailDB);
                 }

@@ -242,9 +242,9 @@ namespace MELRIREL.VIEWS
             JourneeTravailDB journeeTravail = (JourneeTravailDB)e.Item;
             if (journeeTravail != null && journeeTravail.Id > 0)
             {
-                // TypeEmploi 6, 7 and 8 open the interim entry page; any other value opens the
+                // The interim job types open the interim entry page; any other value opens the
                 // standard page.
-                if (journeeTravail.TypeEmploi == 7 || journeeTravail.TypeEmploi == 6 || journeeTravail.TypeEmploi ==8)
+                if (journeeTravail.TypeEmploi == (int)Globals.TypeEmploiEnum.CONDUITE || journeeTravail.TypeEmploi == (int)Globals.TypeEmploiEnum.SERVICE || journeeTravail.TypeEmploi == (int)Globals.TypeEmploiEnum.RENFORT)
                 {
                     Navigation.PushAsync(new JourneeTravailInterimPage(journeeTravail));
 

@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using MELRIREL.ENUMS;
 using MELRIREL.VIEWSMODELS;
 using Plugin.DeviceInfo;
 using MELRIREL.UTILS;
@@ -34,7 +35,7 @@ namespace MELRIREL.VIEWS
                     if(Device.RuntimePlatform == "iOS")
                     {
                         // iOS always installs in phone mode without asking.
-                        viewModel.InsererChoix(1);
+                        viewModel.InsererChoix((int)eModeConnexion.Perso);
                         Globals.IdTablette = CrossDeviceInfo.Current.Id;
                     }
                     else
@@ -42,14 +43,14 @@ namespace MELRIREL.VIEWS
                         bool ret = await DisplayAlert("MELRIREL", "Premiere connexion." + System.Environment.NewLine + "Installation en mode TELEPHONE portable?", "Oui", "Non");
                         if (ret)
                         {
-                            viewModel.InsererChoix(1);
+                            viewModel.InsererChoix((int)eModeConnexion.Perso);
                             Globals.IdTablette = CrossDeviceInfo.Current.Id;
                         }
                         else
                         {
-                            // Choice 0 leaves Globals.IdTablette unset; the device id is recorded
-                            // only in phone mode.
-                            viewModel.InsererChoix(0);
+                            // This choice leaves Globals.IdTablette unset; the device id is
+                            // recorded only in phone mode.
+                            viewModel.InsererChoix((int)eModeConnexion.Connexion);
                         }
                     }
 

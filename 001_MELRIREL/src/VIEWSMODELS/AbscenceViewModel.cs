@@ -1,4 +1,5 @@
 using MELRIREL.ENTITE;
+using MELRIREL.ENUMS;
 using MELRIREL.TABLES;
 using MELRIREL.UTILS;
 using System;
@@ -379,7 +380,7 @@ namespace MELRIREL.VIEWSMODELS
         /// </summary>
         private void ChargerListe()
         {
-            AbscenceDepart = (Globals.GetListPeriodeAbscences().Where(e => (e.Id == 1 || e.Id == 2))).ToList();
+            AbscenceDepart = (Globals.GetListPeriodeAbscences().Where(e => (e.Id == (int)etypeDepartAbsence.FindDeMatine || e.Id == (int)etypeDepartAbsence.FindDejournee))).ToList();
             AbscenceRetour = (Globals.GetListPeriodeAbscences().Where(e => (e.Id == 3 || e.Id == 4))).ToList();
             Reponses = Globals.GetListChoixReponseAbscence();
         }
@@ -431,9 +432,9 @@ namespace MELRIREL.VIEWSMODELS
                 {
                     throw new Exception("Selectionner un mode reponse");
                 }
-                if (_modeReponse.Id == 2 || _modeReponse.Id == 1)
+                if (_modeReponse.Id == (int)etypeReponseDemandeAbscence.Mail || _modeReponse.Id == (int)etypeReponseDemandeAbscence.Sms)
                 {
-                    if (_modeReponse.Id == 2)
+                    if (_modeReponse.Id == (int)etypeReponseDemandeAbscence.Mail)
                     {
                         if (String.IsNullOrEmpty(_MailTelephone)) throw new Exception("Veuillez saisir une adresse email");
                     }
@@ -488,7 +489,7 @@ namespace MELRIREL.VIEWSMODELS
             CalendrierJourneesDB = Globals.serviceDao.GetCalendrierJourneesDB();
             if (CalendrierJourneesDB != null && CalendrierJourneesDB.Count > 0) CalendrierJourneesDB = CalendrierJourneesDB.OrderBy(e => e.Date).ToList();
            
-            nbJoursFériés = CalendrierJourneesDB.Where(e => e.typeJourneeAngenda == 2 && e.Date >= _DateDebut && e.Date <= _DateFin
+            nbJoursFériés = CalendrierJourneesDB.Where(e => e.typeJourneeAngenda == (int)eTypeJourneeAngenda.Ferie && e.Date >= _DateDebut && e.Date <= _DateFin
                                                 && (e.Date.DayOfWeek != DayOfWeek.Saturday && e.Date.DayOfWeek != DayOfWeek.Sunday)).Count();
             CalendrierJourneeTravailDB jourdebut=null;
           
@@ -511,26 +512,26 @@ namespace MELRIREL.VIEWSMODELS
                 // cas où le matin c'est ferier je l'a retire
                 if (jourdebut != null)
                 {
-                    if (jourdebut.typeJourneeAngenda != 2 && jourdebut.typeJourneeAngenda != 1 && 
+                    if (jourdebut.typeJourneeAngenda != (int)eTypeJourneeAngenda.Ferie && jourdebut.typeJourneeAngenda != (int)eTypeJourneeAngenda.EntrepriseFerme && 
                         (jourdebut.Date.DayOfWeek != DayOfWeek.Saturday && jourdebut.Date.DayOfWeek != DayOfWeek.Sunday))
                     {
-                        nombreJours -= _momentAbscenceDepart.Id == 1 ? 0.5 : 1;// je retire la demi journée que je suis sur l'application
+                        nombreJours -= _momentAbscenceDepart.Id == (int)etypeDepartAbsence.FindDeMatine ? 0.5 : 1;// je retire la demi journée que je suis sur l'application
                     }
-                    else if (jourdebut.typeJourneeAngenda == 1 )
+                    else if (jourdebut.typeJourneeAngenda == (int)eTypeJourneeAngenda.EntrepriseFerme )
                     {
                         // je suis sur le jour modifier et j'la modifie à une demi journée.
-                        nombreJours -= _momentAbscenceDepart.Id == 1 ? 0.5 : 1;
+                        nombreJours -= _momentAbscenceDepart.Id == (int)etypeDepartAbsence.FindDeMatine ? 0.5 : 1;
                     }
                 }
                 // je regarde si le jour de fin est ferier et que je ne l'ai pas inclus dans le calcule du nombre de jour
                 if (jourFin != null)
                 {
-                    if (jourFin.typeJourneeAngenda != 2 && jourFin.typeJourneeAngenda != 1 &&
+                    if (jourFin.typeJourneeAngenda != (int)eTypeJourneeAngenda.Ferie && jourFin.typeJourneeAngenda != (int)eTypeJourneeAngenda.EntrepriseFerme &&
                         (jourFin.Date.DayOfWeek != DayOfWeek.Saturday && jourFin.Date.DayOfWeek != DayOfWeek.Sunday))
                     {
                         nombreJours -= (_momentAbscenceRetour.Id == 3) ? 1 : 0.5;// je retire la demi journée que je suis sur l'application
                     }
-                    else if (jourFin.typeJourneeAngenda == 1 && (jourFin.Date.DayOfWeek != DayOfWeek.Saturday && 
+                    else if (jourFin.typeJourneeAngenda == (int)eTypeJourneeAngenda.EntrepriseFerme && (jourFin.Date.DayOfWeek != DayOfWeek.Saturday && 
                                                                  jourFin.Date.DayOfWeek != DayOfWeek.Sunday))
                     {
                         // je suis sur le jour modifier et j'la modifie à une demi journée.
@@ -565,8 +566,8 @@ namespace MELRIREL.VIEWSMODELS
         {
             if (_modeReponse != null)
             {
-                if (_modeReponse.Id == 2) TypeKeyboard = Keyboard.Email;
-                if (_modeReponse.Id == 1) TypeKeyboard = Keyboard.Telephone;
+                if (_modeReponse.Id == (int)etypeReponseDemandeAbscence.Mail) TypeKeyboard = Keyboard.Email;
+                if (_modeReponse.Id == (int)etypeReponseDemandeAbscence.Sms) TypeKeyboard = Keyboard.Telephone;
             }
         }
         public void ChargerInformationSelonModeReponse()
@@ -574,9 +575,9 @@ namespace MELRIREL.VIEWSMODELS
             EstVisibleZone = false;
             if (_modeReponse != null && InfoPortable != null)
             {
-                if ((_modeReponse.Id == 2 || _modeReponse.Id == 1))
+                if ((_modeReponse.Id == (int)etypeReponseDemandeAbscence.Mail || _modeReponse.Id == (int)etypeReponseDemandeAbscence.Sms))
                 {
-                    if (_modeReponse.Id == 2) MailTelephone = InfoPortable.Email;
+                    if (_modeReponse.Id == (int)etypeReponseDemandeAbscence.Mail) MailTelephone = InfoPortable.Email;
                     else MailTelephone = InfoPortable.TelProprio;
                     EstVisibleZone = true;
                 }
