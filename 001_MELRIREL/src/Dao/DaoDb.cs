@@ -797,8 +797,8 @@ namespace MELRIREL.Dao
         {
             try
             {
-                var lstdFichier = db.Table<FichierDB>().Where(e => e.IdParent == panne.id && e.Source == 2).ToList();
-                return lstdFichier;
+                var lstFichier = db.Table<FichierDB>().Where(e => e.IdParent == panne.id && e.Source == 2).ToList();
+                return lstFichier;
 
             }
             catch (Exception e)
@@ -905,7 +905,7 @@ namespace MELRIREL.Dao
                 // Only the id is taken from the given list. Every other field is copied from the
                 // stored row, so the flag is set without overwriting anything edited since the
                 // list was read.
-                var lsttUpdate = (from LstPanne in pannes
+                var lstUpdate = (from LstPanne in pannes
                                   from LstDb in lstPannes
                                   where LstDb.id == LstPanne.id
                                   select new PanneDB
@@ -921,7 +921,7 @@ namespace MELRIREL.Dao
                                   }).ToList();
 
 
-                db.UpdateAll(lsttUpdate, true);
+                db.UpdateAll(lstUpdate, true);
 
 
 
@@ -1031,8 +1031,8 @@ namespace MELRIREL.Dao
         {
             try
             {
-                var lstdFichier = db.Table<FichierDB>().Where(e => e.IdParent == contactSocial.Id && e.Source == 1).ToList();
-                return lstdFichier;
+                var lstFichier = db.Table<FichierDB>().Where(e => e.IdParent == contactSocial.Id && e.Source == 1).ToList();
+                return lstFichier;
 
             }
             catch (Exception e)
@@ -1860,7 +1860,7 @@ namespace MELRIREL.Dao
                 if (salaries != null && salaries.Count > 0)
                 {
                     List<TypeSalarieDB> lstall = null;
-                    List<TypeSalarieDB> typesaleriedbs = null;
+                    List<TypeSalarieDB> typesalariedbs = null;
 
                     lstall = db.Table<TypeSalarieDB>().ToList();
                     if (lstall != null && lstall.Count > 0)
@@ -1871,17 +1871,17 @@ namespace MELRIREL.Dao
 
                         if (lstNull != null && lstNull.Count > 0)
                         {
-                            typesaleriedbs = lstNull.Select(e => new TypeSalarieDB { Ctyp = e.Ctyp, Libelle = e.Libelle }).ToList();
+                            typesalariedbs = lstNull.Select(e => new TypeSalarieDB { Ctyp = e.Ctyp, Libelle = e.Libelle }).ToList();
 
                         }
                     }
                     else
                     {
-                        typesaleriedbs = salaries.Select(e => new TypeSalarieDB { Ctyp = e.Ctyp, Libelle = e.Libelle }).ToList();
+                        typesalariedbs = salaries.Select(e => new TypeSalarieDB { Ctyp = e.Ctyp, Libelle = e.Libelle }).ToList();
                     }
 
-                    if (typesaleriedbs != null && typesaleriedbs.Count > 0)
-                        db.InsertAll(typesaleriedbs, true);
+                    if (typesalariedbs != null && typesalariedbs.Count > 0)
+                        db.InsertAll(typesalariedbs, true);
                 }
             }
             catch (Exception e)

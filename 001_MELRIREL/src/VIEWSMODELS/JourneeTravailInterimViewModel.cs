@@ -901,12 +901,12 @@ namespace MELRIREL.VIEWSMODELS
         {
             try
             {
-                CalendrierJourneeTravailDB calendrieJournee = null;
+                CalendrierJourneeTravailDB calendrierJournee = null;
                 
                 // Recherche si valeur présente en local
-                calendrieJournee = Globals.serviceDao.GetDateCalendrierMelrirelDB(date);
+                calendrierJournee = Globals.serviceDao.GetDateCalendrierMelrirelDB(date);
                 
-                return calendrieJournee;
+                return calendrierJournee;
             }
             catch(Exception ex)
             {
