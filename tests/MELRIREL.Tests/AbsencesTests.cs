@@ -14,7 +14,7 @@ using Xunit;
 namespace MELRIREL.Tests
 {
     /// <summary>
-    /// Absence requests (issue 7), on the phone registered as TEL-0001 (authorised): its absence
+    /// Absence requests, on the phone registered as TEL-0001 (authorised): its absence
     /// days (offsets -3 whole, -5 morning) and requests (+10 validated, -20 refused) come from
     /// stubs/server/donnees.json.
     /// </summary>

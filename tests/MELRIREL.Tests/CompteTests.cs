@@ -17,7 +17,7 @@ using Xunit;
 namespace MELRIREL.Tests
 {
     /// <summary>
-    /// Account, login and menu (issue 4): login on a shared tablet, forgotten password, "Mon
+    /// Account, login and menu: login on a shared tablet, forgotten password, "Mon
     /// compte", account recovery, the menu, the settings and the background authorisation.
     /// </summary>
     public class CompteTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace MELRIREL.Tests
 {
     /// <summary>
-    /// Work days (issue 6): JourneesTravailPage, the entry pages JourneeTravailPage (TEAM, TEL-0001) and
+    /// Work days: JourneesTravailPage, the entry pages JourneeTravailPage (TEAM, TEL-0001) and
     /// JourneeTravailInterimPage (Interim, TEL-0002), the town popup. Dates are counted from today, as the
     /// server's calendar is.
     /// </summary>
